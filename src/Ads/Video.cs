@@ -1,0 +1,28 @@
+/*
+ * Base contract for video ad networks: plain and incentivized playback plus readiness checks. Each
+ * subclass supplies its Config, whose Default leaves Enabled false.
+ */
+using System;
+using UnityEngine;
+
+namespace Ads
+{
+	public abstract class Video : MonoBehaviour
+	{
+		protected class Config
+		{
+			public bool Enabled;
+
+			public static readonly Config Default = new Config();
+		}
+
+		abstract protected Config GetConfig();
+
+		public abstract void Show();
+		public abstract bool IsReady();
+		
+		public abstract bool SupportsIncentivized { get; }
+		public abstract void ShowIncentivized(Action<bool> completed);
+		public abstract bool IsIncentivizedReady();
+	}
+}
