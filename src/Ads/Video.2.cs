@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Ads
 {
-	public abstract class Video : MonoBehaviour
+	public abstract partial class Video : MonoBehaviour
 	{
 		public class Config
 		{
@@ -19,12 +19,5 @@ namespace Ads
 		
 		public int Priority { get { return GetConfig().Priority; } }
 		public bool Enabled { get { return base.enabled && GetConfig().Enabled; } }
-		
-		protected abstract Config GetConfig();
-		public abstract void Show();
-		public abstract bool IsReady();
-		public abstract bool SupportsIncentivized { get; }
-		public abstract void ShowIncentivized(Action<bool> completed);		
-		public abstract bool IsIncentivizedReady();
 	}
 }

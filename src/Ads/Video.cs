@@ -7,15 +7,8 @@ using UnityEngine;
 
 namespace Ads
 {
-	public abstract class Video : MonoBehaviour
+	public abstract partial class Video : MonoBehaviour
 	{
-		protected class Config
-		{
-			public bool Enabled;
-
-			public static readonly Config Default = new Config();
-		}
-
 		abstract protected Config GetConfig();
 
 		public abstract void Show();

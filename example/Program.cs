@@ -1,0 +1,119 @@
+// The host: starts the engine loop in the first scene, then reads one command a line from standard input.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Host.Start();
+		string line;
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+			Host.Execute(line);
+		while (!Application.quitRequested) Engine.Step(Engine.FrameTime);
+		return 0;
+	}
+}
+
+/// What the host does: starts the game and carries out the typed commands.
+public static class Host
+{
+	public static void Start()
+	{
+		Scenes.Register();
+		Engine.LoadScene(Scenes.First);
+		Engine.Step(Engine.FrameTime);
+	}
+
+	public static void Execute(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return;
+		try
+		{
+			switch (words[0])
+			{
+				case "wait": Engine.Run(Number(words[1])); break;
+				case "tap": Tap(words[1]); break;
+				case "call": Call(words[1], words.Skip(2).ToArray()); break;
+				case "input": SetInput(words); break;
+				case "screen": Console.WriteLine(Screen()); break;
+				case "quit": Application.Quit(); break;
+				default: Console.WriteLine("unknown command: " + words[0]); break;
+			}
+		}
+		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+		{
+			Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
+		}
+	}
+
+	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	/// A touch on the active object of that name: NGUI sends it OnClick.
+	public static void Tap(string name)
+	{
+		GameObject go = Engine.LiveObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
+		if (go == null)
+		{
+			Console.WriteLine("nothing to tap: " + name);
+			return;
+		}
+		UICamera.Click(go);
+		Engine.Step(Engine.FrameTime);
+	}
+
+	/// A button wired in the inspector: the public method of the active component of that type.
+	public static void Call(string target, string[] args)
+	{
+		int dot = target.LastIndexOf('.');
+		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+		MonoBehaviour component = Engine.LiveObjects().Where(g => g.activeInHierarchy)
+			.SelectMany(g => g.GetComponents<MonoBehaviour>()).LastOrDefault(c => c.GetType().Name == typeName);
+		if (component == null)
+		{
+			Console.WriteLine("no active " + typeName);
+			return;
+		}
+		MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+			.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+		if (method == null)
+		{
+			Console.WriteLine("no method " + target + " with " + args.Length + " arguments");
+			return;
+		}
+		object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+		method.Invoke(component, values);
+		Engine.Step(Engine.FrameTime);
+	}
+
+	static object Convert(string s, Type type)
+	{
+		if (type.IsEnum) return Enum.Parse(type, s, true);
+		return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+	}
+
+	static void SetInput(string[] words)
+	{
+		if (words[1] == "tilt") Input.acceleration = new Vector3(Number(words[2]), Number(words[3]), Number(words[4]));
+		else Input.SetAxis(words[1], Number(words[2]));
+	}
+
+	/// What the screen shows: the scene, the active screens and every active label's text.
+	public static string Screen()
+	{
+		var lines = new System.Collections.Generic.List<string> { "scene: " + Application.loadedLevelName };
+		foreach (GameObject g in Engine.LiveObjects().Where(g => g.activeInHierarchy))
+			foreach (Component c in g.GetComponents<MonoBehaviour>())
+			{
+				if (c.GetType().Name.EndsWith("Screen")) lines.Add("[" + c.GetType().Name + "] " + g.name);
+				if (c is UILabel label && label.enabled && !string.IsNullOrEmpty(label.text)) lines.Add("  " + g.name + ": " + label.text);
+			}
+		return string.Join(Environment.NewLine, lines);
+	}
+}
