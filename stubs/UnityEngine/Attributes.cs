@@ -17,6 +17,9 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public abstract class PropertyAttribute : Attribute { }
 
+	[AttributeUsage(AttributeTargets.Field)]
+	public class HideInInspector : Attribute { }
+
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{

@@ -95,7 +95,8 @@ namespace UnityEngine
 			for (int i = 0; i < frames && !Application.quitRequested; i++) Step(FrameTime);
 		}
 
-		/// Destroys every object and forgets the queues: a fresh start for the next test or run.
+		/// Destroys every object, forgets the queues, the loaded assets and unsaved PlayerPrefs: a fresh start,
+		/// as a new run of the program would have.
 		public static void Reset()
 		{
 			foreach (GameObject go in _live.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
@@ -108,6 +109,9 @@ namespace UnityEngine
 			Time.Reset();
 			Application.Reset();
 			Input.ResetInputAxes();
+			Resources.Clear();
+			PlayerPrefs.Reload();
+			Physics.Reset();
 		}
 
 		/// One frame of the player loop.

@@ -66,6 +66,8 @@ namespace UnityEngine
 			return prefix.Length == 0 || key.StartsWith(prefix + "/", StringComparison.OrdinalIgnoreCase) || string.Equals(key, prefix, StringComparison.OrdinalIgnoreCase);
 		}
 
+		internal static void Clear() { _loaded.Clear(); }
+
 		public static void UnloadAsset(Object asset) { }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
