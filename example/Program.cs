@@ -23,8 +23,18 @@ public static class Program
 /// What the host does: starts the game and carries out the typed commands.
 public static class Host
 {
+	static LocalServer _server;
+
+	/// Starts the game in its first scene. Without a GAME_SERVER setting the servers' stand-in starts on a
+	/// free loopback port and the game's URLs go to it.
 	public static void Start()
 	{
+		if (string.IsNullOrEmpty(WWW.Server))
+		{
+			_server = new LocalServer(System.IO.Path.Combine(AppContext.BaseDirectory, "www"));
+			_server.Start();
+			WWW.Server = _server.Url;
+		}
 		Scenes.Register();
 		Engine.LoadScene(Scenes.First);
 		Engine.Step(Engine.FrameTime);

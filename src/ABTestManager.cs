@@ -47,7 +47,7 @@ public class ABTestManager : MonoBehaviour
 		App.RemoteConfig.Changed += OnRemoteConfigUpdate;
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		App.RemoteConfig.Changed -= OnRemoteConfigUpdate;
 	}

@@ -255,6 +255,9 @@ public class Analytics : AnalyticsBase<Analytics> {
 	}
 
 	public static void LogRemoteConfigUpdated(string hash) {	
+		Dictionary<string, object> p = Instance.BaseDictionary;
+		p.Add("Hash", hash);
+		Instance.Logger.LogEvent("RemoteConfigUpdated", p, false);
 	}
 
 	public static void FacebookLoginPopupDisplayed() {

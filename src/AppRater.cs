@@ -127,6 +127,8 @@ public class AppRater : Framework.AutoCreateSingleton<AppRater>
 	
 	private void ShowRatingPopup(Config config)
 	{
+		Analytics.ShowReviewPopup();
+		AskForReview(config.GetTitle(), config.GetMessage(), config.GetOSUrl(), false, config.ButtonYes, config.ButtonNo, null);
 	}
 	
 	private void AskForReview(string title, string message, string iTunesUrl, bool displayLater, string buttonYes, string buttonNo, string buttonLater)
@@ -157,10 +159,31 @@ public class AppRater : Framework.AutoCreateSingleton<AppRater>
 	
 	private void AskLikeGame(string title, string message, string buttonYes, string buttonNo)
 	{
+		Analytics.ShowLikeGamePopup();
+		InfoPopupScreen popup = FindObjectOfType<ScreenController>().GetScreen<InfoPopupScreen>();
+		popup.Show();
+		popup.Setup(title, message, buttonNo, buttonYes);
+		Action yes = null, no = null;
+		yes = () => { popup.EventButtonPressed -= yes; popup.EventCancelPressed -= no; StartCoroutine(AfterPopup("like")); };
+		no = () => { popup.EventButtonPressed -= yes; popup.EventCancelPressed -= no; AppLikeOptionSelected("no"); };
+		popup.EventButtonPressed += yes;
+		popup.EventCancelPressed += no;
+	}
+	
+	// The popup hides itself after its handlers: the next question waits a frame to reuse it.
+	private System.Collections.IEnumerator AfterPopup(string option)
+	{
+		yield return null;
+		AppLikeOptionSelected(option);
 	}
 	
 	private void ContinueToRateURL()
 	{
+		string url = GetConfig().GetOSUrl();
+		if (!string.IsNullOrEmpty(url))
+		{
+			Application.OpenURL(url);
+		}
 	}
 	
 	private void AppLikeOptionSelected(string option)

@@ -41,6 +41,16 @@ public class CrossPromoScreen : UIScreen
     }
     
     public override void Show() {
+        base.Show();
+        Analytics.CrossPromoDisplay(_campaign);
+        _closeButton.SetActive(false);
+        StartCoroutine(ShowCloseButton(_campaign.close));
+    }
+
+    System.Collections.IEnumerator ShowCloseButton(float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        _closeButton.SetActive(true);
     }
     
     public void Close()
@@ -55,5 +65,9 @@ public class CrossPromoScreen : UIScreen
     
     public void ShowApp()
     {
+        Analytics.CrossPromoAccept(_campaign);
+        _campaign.MarkAsShown();
+        Application.OpenURL(_campaign.AppUrl);
+        Hide();
     }
 }

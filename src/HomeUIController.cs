@@ -139,6 +139,7 @@ public class HomeUIController : MonoBehaviour
 
     public void Achievements()
 	{
+        UnityEngine.Social.ShowAchievementsUI();
     }
 
     // Using these instead of the 'On' event (from UIRoot) to avoid order of button press execution problems (exit popup closing exiting region screen due to click event propagation problems)
@@ -181,6 +182,11 @@ public class HomeUIController : MonoBehaviour
 	
 	private void RestorePurchases()
 	{
+        App.Store.Restore(restored => {
+            InfoPopupScreen infoPopup = _screenController.GetScreen<InfoPopupScreen>();
+            infoPopup.Show();
+            infoPopup.Setup(Localization.Get("PopupTitleInfo"), Localization.Get(restored ? "PopupPurchasesRestored" : "PopupNothingToRestore"), InfoPopupScreen.PopupButtonOK);
+        });
 	}
 	
 	public bool AutoShowPrizePopUp()

@@ -1157,7 +1157,7 @@ public partial class LevelController : MonoBehaviour {
         int maximumCapacity = App.User.SelectedAirplane.PassengersCapacity;
 
         if (partial != total) {
-            _hudScreen.ShowPassengerFlux(maximumCapacity);
+            _hudScreen.ShowPassengerFlux(maximumCapacity, false);
         }
     }
 

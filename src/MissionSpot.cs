@@ -142,8 +142,8 @@ public class MissionSpot : MonoBehaviour
                 objectives.Add(RO2);
                 break;
             case MissionType.Drop:
-                var DO = _dropObjectiveCreator.Create(this);
-                var DO1 = _dropObjectiveCreator.Create(this, DO.GetArea());
+                var DO = _dropObjectiveCreator.Create(this, null, null);
+                var DO1 = _dropObjectiveCreator.Create(this, DO.GetArea(), null);
                 var DO2 = _dropObjectiveCreator.Create(this, DO.GetArea(), DO1.GetArea());
 
                 objectives.Add(DO);

@@ -74,7 +74,7 @@ public class OptionsScreen : UIScreen
 
     private void UpdateUI()
     {
-        if (Social.localUser.authenticated)
+        if (UnityEngine.Social.localUser.authenticated)
         {
             _googlePlayLabel.text = "LOG OUT";
             _googlePlayLogged.SetActive(true);
@@ -130,7 +130,8 @@ public class OptionsScreen : UIScreen
 
     public void RestorePurchasesPressed()
     {
-
+        if (EventRestorePurchasesPressed != null)
+            EventRestorePurchasesPressed();
     }
 
     public void AudioPressed()

@@ -95,7 +95,7 @@ public class RemoteConfig : MonoBehaviour
 
     private string BuildNumber
     {
-        get { return AppBase<App>.BuildInfo == null ? string.Empty : AppBase<App>.BuildInfo.BuildNumber; }
+        get { return Framework.AppBase<App>.BuildInfo == null ? string.Empty : Framework.AppBase<App>.BuildInfo.BuildNumber; }
     }
 
     private IEnumerator DoDownload()

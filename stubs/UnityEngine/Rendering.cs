@@ -193,6 +193,7 @@ namespace UnityEngine
 		public void Stop(bool withChildren) { isPlaying = false; if (withChildren) foreach (var p in Children()) p.isPlaying = false; }
 		public void Pause() { isPlaying = false; }
 		public void Clear() { }
+		public void Clear(bool withChildren) { }
 		public void Emit(int count) { }
 		public bool IsAlive() { return isPlaying; }
 		public bool IsAlive(bool withChildren) { return isPlaying; }

@@ -4,17 +4,14 @@ using Xunit;
 public class StartTests : GameTest
 {
 	[Fact]
-	public void TheFirstSceneHoldsAppAndKeepsItAcrossScenes()
+	public void TheFirstSceneMakesAppWhichGoesHomeAndStaysAcrossScenes()
 	{
 		Host.Start();
 		Assert.True(App.IsValid);
-		Assert.Equal(Scenes.First, Application.loadedLevelName);
 		App app = App.Instance;
-		Engine.RegisterScene("Empty", () => new GameObject("Other"));
-		Application.LoadLevel("Empty");
 		Frames(1);
+		Assert.Equal(App.HomeScene, Application.loadedLevelName);
 		Assert.True(app == App.Instance && app);
-		Assert.Null(GameObject.Find("Other") == null ? null : (object)null);
-		Assert.NotNull(GameObject.Find("Other"));
+		Assert.NotNull(Object.FindObjectOfType<HomeUIController>());
 	}
 }
