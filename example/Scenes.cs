@@ -19,10 +19,18 @@ public static partial class Scenes
 		{
 			Resources.Register("Prefabs/Hangar/" + airplane, Engine.Prefab(airplane + "Hangar", go => go.AddComponent<HangarAirplane>()));
 		}
+		Resources.Register("WidgetBRIBEVELPickFu", Engine.Prefab("WidgetBRIBEVELPickFu", go =>
+		{
+			WidgetBRIBEVELPickFu widget = go.AddComponent<WidgetBRIBEVELPickFu>();
+			Relay(go, "PictureAButton", "PickA");
+			Relay(go, "PictureBButton", "PickB");
+			Set(widget, "_closeButton", Relay(go, "CloseButton", "Close").gameObject);
+		}));
 		Engine.RegisterScene(First, BuildInit);
 		Engine.RegisterScene(App.HomeScene, BuildHome);
 		RegisterPrefabs();
 		RegisterMenus();
+		RegisterAirplaneSelect();
 		RegisterMissions();
 		RegisterFreeFlight();
 	}
@@ -54,7 +62,7 @@ public static partial class Scenes
 		app.AddComponent<OneTimeOfferManager>();
 		app.AddComponent<RouletteManager>();
 		app.AddComponent<ReceiptValidator>();
-		foreach (Type provider in new[] { typeof(Ads.AdColony), typeof(Ads.AppLovinInitializer), typeof(Ads.AppLovin), typeof(Ads.AppLovinVideo), typeof(Ads.InMobi), typeof(Ads.UnityAds), typeof(Ads.Vungle), typeof(Ads.BRIBEVELPickFu), typeof(BRIBEVEL.Modules.AdsModule.AppLovinCallbackReceiver) })
+		foreach (Type provider in new[] { typeof(Ads.AdColony), typeof(Ads.AppLovinInitializer), typeof(Ads.AppLovin), typeof(Ads.AppLovinVideo), typeof(Ads.InMobi), typeof(Ads.UnityAds), typeof(Ads.Vungle), typeof(Ads.BRIBEVELPickFu) })
 		{
 			app.AddComponent(provider);
 		}
@@ -78,6 +86,8 @@ public static partial class Scenes
 		GameObject root = UIRoot();
 		HangarScreen hangar = Screen<HangarScreen>(root);
 		Child<NewsAlert>(hangar.gameObject, "NewsAlert");
+		WidgetFreeCoins freeCoins = Child<WidgetFreeCoins>(hangar.gameObject, "FreeCoins", "stringButtonLocal", "Home");
+		Set(freeCoins, "buttonFreeCoins", Button(freeCoins.gameObject, "FreeCoinsButton", freeCoins.PlayVideoAd));
 		Set(Child<ObjectEnablerTip>(root, "TapToPlayAndroid"), "_tipObject", Object("TipArrow"));
 		OptionsScreen options = Screen<OptionsScreen>(root);
 		Set(options,
@@ -86,8 +96,9 @@ public static partial class Scenes
 		Button(options.gameObject, "ArcadeButton", options.SetControlArcade);
 		Button(options.gameObject, "SimulationButton", options.SetControlSimulation);
 		Screen<NewsScreen>(root, "_emptyText", "NewsEmpty");
-		Screen<StoreBoxScreen>(root);
-		Screen<CoinsPopUp>(root);
+		StoreBox(root);
+		CoinsPopUp coins = Screen<CoinsPopUp>(root);
+		Set(coins, "coinItems", CoinCards(coins.transform));
 		Popup(root);
 
 		AirplaneDownloadStatus status = Child<AirplaneDownloadStatus>(root, "DownloadStatus");

@@ -169,6 +169,7 @@ public class FreeFlightController : MonoBehaviour
             if (state != Airplane.State.Landed && state != Airplane.State.Taxing && state != Airplane.State.Crashed)
             {
                 _flightTime += GameTime.DeltaTime;
+                App.User.TotalFlightTime += GameTime.DeltaTime;
             }
         }
 

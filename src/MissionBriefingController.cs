@@ -16,10 +16,15 @@ public class MissionBriefingController : UIScreen
 		_downloadStatus.EventMissionIsReady += MissionIsReady;
 	}
 
-	void OnEnable()
+	public override void Show()
 	{
+		base.Show();
 		_mission = App.User.Regions.SelectedLevel as MissionData;
 		_summaryPanel.SetInfo(_mission);
+	}
+
+	void OnEnable()
+	{
 		_topbar.RegisterBack(Close);
 	}
 

@@ -19,7 +19,7 @@ public class RegionData : ScriptableObject, ISaveable
 		public int BalloonXpReward = 5;
 	}
 
-	/// The region's missions, numbered from 1.
+	/// The region's missions, numbered from 0.
 	public class LevelList : IEnumerable<LevelData>
 	{
 		readonly List<LevelData> _levels;
@@ -77,19 +77,19 @@ public class RegionData : ScriptableObject, ISaveable
 		_unlocked = true;
 	}
 
-	/// Tells each of its levels, and its free flight, which region and number it has.
+	/// Tells each of its levels, and its free flight (numbered after them), which region and number it has.
 	void OnEnable()
 	{
 		for (int i = 0; i < _levels.Count; i++)
 		{
-			int number = i + 1;
+			int number = i;
 			_levels[i].RegionProvider = level => this;
 			_levels[i].NumberProvider = level => number;
 		}
 		if (_freeFlightMission != null)
 		{
 			_freeFlightMission.RegionProvider = level => this;
-			_freeFlightMission.NumberProvider = level => 0;
+			_freeFlightMission.NumberProvider = level => _levels.Count;
 		}
 	}
 

@@ -181,8 +181,8 @@ namespace Ads
 			widget.Show(_chosenSurvey, completed);
 			
 			// Save the number of times we have shown a BRIBEVEL Pick FU already.
-			PlayerPrefs.SetFloat(_keyBRIBEVELPickFuSurveyDay, GetCurrentDay());
 			int surveyCountCurrentDay = GetUpdatedSurveysCounter() + 1;
+			PlayerPrefs.SetFloat(_keyBRIBEVELPickFuSurveyDay, GetCurrentDay());
 			PlayerPrefs.SetInt(_keyBRIBEVELPickFuSurveyCounterCurrentDay, surveyCountCurrentDay);
 
 			// Save the last shown BRIBEVEL Pick Fu ad.

@@ -1,5 +1,5 @@
-// Stand-in for the AppLovin ad SDK: preloads an interstitial or loads a rewarded video a moment after asked;
-// showing consumes it. Results are strings sent by SendMessage("onAppLovinEventReceived", ...) to the object
+// Stand-in for the AppLovin ad SDK: preloads an interstitial or loads a rewarded video a moment after asked
+// (interstitials also by itself after init and after each show, as the SDK's auto-preload does); showing consumes it. Results are strings sent by SendMessage("onAppLovinEventReceived", ...) to the object
 // named by SetUnityAdListener: LOADEDINTER/LOADEDREWARDED, DISPLAYEDINTER/DISPLAYEDREWARDED, REWARDAPPROVED,
 // HIDDENINTER/HIDDENREWARDED. Written for this project from how the game's scripts call it.
 using UnityEngine;
@@ -12,7 +12,7 @@ public static class AppLovin
 	static bool _interLoaded, _videoLoaded;
 	static Ticket _interLoad, _videoLoad, _show;
 
-	public static void InitializeSdk() { AdClock.Log("AppLovin initialized"); }
+	public static void InitializeSdk() { AdClock.Log("AppLovin initialized"); PreloadInterstitial(); }
 
 	public static void SetUnityAdListener(string gameObjectName) { _listener = gameObjectName; }
 
@@ -33,6 +33,7 @@ public static class AppLovin
 		{
 			AdClock.Log("AppLovin interstitial closed");
 			Send("HIDDENINTER");
+			PreloadInterstitial();
 		});
 		Send("DISPLAYEDINTER");
 	}

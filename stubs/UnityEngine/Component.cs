@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		GameObject _gameObject;
 		internal bool awoken;
+		internal bool autoFilled;
 
 		internal void Attach(GameObject go)
 		{

@@ -215,8 +215,13 @@ namespace UnityEngine
 			if (_batch == 0 && !c.gameObject.isAsset && c.gameObject.activeInHierarchy) Awaken(c);
 		}
 
+		/// A scene's objects get their parts before any of them wakes, active or not, as a scene file's
+		/// wiring would have been there.
 		static void Flush()
 		{
+			foreach (GameObject go in _live.ToList())
+				foreach (Component c in go.components.ToList())
+					if (!c.awoken && !c.destroyed) AutoFill(c);
 			foreach (GameObject go in _live.ToList())
 				if (!go.destroyed && go.activeInHierarchy)
 					foreach (Component c in go.components.ToList())
@@ -237,10 +242,11 @@ namespace UnityEngine
 		/// (not prefabs), with new blank children named after the field: the wiring the scene file held.
 		static void AutoFill(Component c)
 		{
-			if (c.GetType().Assembly == typeof(Engine).Assembly) return;
+			if (c.autoFilled || c.GetType().Assembly == typeof(Engine).Assembly) return;
+			c.autoFilled = true;
 			foreach (FieldInfo f in Object.InstanceFields(c.GetType()))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsNotSerialized || f.IsInitOnly) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) continue;
 				Type t = f.FieldType;
 				bool part = typeof(Component).IsAssignableFrom(t) && t.IsDefined(typeof(StandInAutoFillAttribute), true);
 				bool group = t == typeof(GameObject) && f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0;

@@ -128,7 +128,7 @@ namespace UnityEngine
 				var members = new List<MemberInfo>();
 				for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !members.Any(m => m.Name == f.Name))
+						if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !members.Any(m => m.Name == f.Name))
 							members.Add(f);
 				return members;
 			}
