@@ -65,6 +65,10 @@ public static partial class Scenes
 		Set(briefing, "_summaryPanel", Child<MissionSummaryPanel>(briefing.gameObject, "SummaryPanel"), "_downloadStatus", status);
 		Button(briefing.gameObject, "PlayButton", briefing.Play);
 		Button(briefing.gameObject, "CloseBriefingButton", briefing.Close);
+		VideoPlayer video = Child<VideoPlayer>(briefing.gameObject, "VideoBonus");
+		GameObject play = Button(video.gameObject, "VideoBonusButton", video.Play).gameObject;
+		play.AddComponent<UISprite>();
+		Set(video, "_playButton", play);
 
 		Lottery(root);
 		Popup(root);

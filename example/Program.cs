@@ -57,7 +57,7 @@ public static class Host
 				default: Console.WriteLine("unknown command: " + words[0]); break;
 			}
 		}
-		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidCastException)
 		{
 			Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
 		}
@@ -121,7 +121,7 @@ public static class Host
 		foreach (GameObject g in Engine.LiveObjects().Where(g => g.activeInHierarchy))
 			foreach (Component c in g.GetComponents<MonoBehaviour>())
 			{
-				if (c.GetType().Name.EndsWith("Screen")) lines.Add("[" + c.GetType().Name + "] " + g.name);
+				if (c is UIScreen) lines.Add("[" + c.GetType().Name + "] " + g.name);
 				if (c is UILabel label && label.enabled && !string.IsNullOrEmpty(label.text)) lines.Add("  " + g.name + ": " + label.text);
 			}
 		return string.Join(Environment.NewLine, lines);

@@ -154,7 +154,7 @@ public class User : ISaveable
 		ControlTypeArcade = true;
 		LotteryRewardDate = DateTime.MinValue;
 		LotteryRewardsData = Resources.LoadAll<LotteryRewardData>("Lottery").ToList();
-		LotteryRewardsOrder = new List<LotteryRewardData>();
+		LotteryRewardsOrder = new[] { "Coins", "Flares", "Airplane" }.Select(prize => Resources.Load<LotteryRewardData>("Lottery/" + prize)).ToList();
 	}
 
 	public InventoryList Inventory { get; private set; }

@@ -112,6 +112,8 @@ namespace UnityEngine
 			Resources.Clear();
 			PlayerPrefs.Reload();
 			Physics.Reset();
+			AudioListener.pause = false;
+			AudioListener.volume = 1;
 		}
 
 		/// One frame of the player loop.
@@ -251,6 +253,7 @@ namespace UnityEngine
 				bool part = typeof(Component).IsAssignableFrom(t) && t.IsDefined(typeof(StandInAutoFillAttribute), true);
 				bool group = t == typeof(GameObject) && f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0;
 				if (!(part || group) || f.GetValue(c) as Object) continue;
+				if (t.IsAbstract) t = t.Assembly.GetTypes().Where(x => t.IsAssignableFrom(x) && !x.IsAbstract).OrderBy(x => x.Name).First();
 				var child = new GameObject(f.Name.TrimStart('_'));
 				child.transform.SetParent(c.transform, false);
 				f.SetValue(c, part ? (object)child.AddComponent(t) : child);

@@ -40,6 +40,7 @@ namespace UnityEngine
 				return;
 			}
 			var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);
+			message.Headers.ConnectionClose = true;
 			if (postData != null)
 			{
 				message.Content = new ByteArrayContent(postData);
