@@ -8,11 +8,12 @@ using static Build;
 
 public static partial class Scenes
 {
-	public const string FreeFlightScene = "FreeFlight";
+	const string FreeFlightScene = "FreeFlight";
 
 	static partial void RegisterFreeFlight()
 	{
 		Engine.RegisterScene(FreeFlightScene, BuildFreeFlight);
+		RegisterWreck();
 	}
 
 	static void BuildFreeFlight()
@@ -23,8 +24,8 @@ public static partial class Scenes
 		GameObject terrain = Object("Terrain");
 		terrain.layer = Physics.GroundLayer;
 		Physics.GroundCollider = terrain.AddComponent<BoxCollider>();
-		Water("Lake", new Vector3(-2000, 0, -2500));
-		Water("Harbor", new Vector3(3000, 0, -1000));
+		WaterBox("Lake", new Vector3(-2000, 0, -2500));
+		WaterBox("Harbor", new Vector3(3000, 0, -1000));
 
 		Camera("MainCamera", null, true);
 		GameObject overview = Object("OverviewCamera");
@@ -37,30 +38,38 @@ public static partial class Scenes
 
 		RescueArea[] rescue =
 		{
-			Area<RescueArea>(1, new Vector3(4000, 0, 4000), 150), Area<RescueArea>(2, new Vector3(-4000, 0, 3000), 150),
-			Area<RescueArea>(3, new Vector3(0, 0, -5000), 150),
+			ObjectiveArea<RescueArea>(1, new Vector3(4000, 0, 4000), 150), ObjectiveArea<RescueArea>(2, new Vector3(-4000, 0, 3000), 150),
+			ObjectiveArea<RescueArea>(3, new Vector3(0, 0, -5000), 150),
 		};
 		MissionArea[] drop =
 		{
-			Area<MissionArea>(1, new Vector3(-3500, 0, -500), 200), Area<MissionArea>(2, new Vector3(3500, 0, 2500), 200),
-			Area<MissionArea>(3, new Vector3(1000, 0, 5000), 200),
+			ObjectiveArea<MissionArea>(1, new Vector3(-3500, 0, -500), 200), ObjectiveArea<MissionArea>(2, new Vector3(3500, 0, 2500), 200),
+			ObjectiveArea<MissionArea>(3, new Vector3(1000, 0, 5000), 200),
 		};
 		GameObject spots = Object("MissionSpots", null, typeof(PassengersObjectiveCreator));
 		Set(spots.AddComponent<RescueObjectiveCreator>(), "_areas", rescue.ToList());
 		Set(spots.AddComponent<DropObjectiveCreator>(), "_areas", drop.ToList(),
 			"_dropObjects", new List<DropObject> { Resources.Load<DropObject>("Prefabs/DropObjects/Crate") });
-		Spot(spots, "SpotAirport", new Vector3(0, 0, 0), MissionSpot.SpotPlaceType.Ground);
-		Spot(spots, "SpotFarm", new Vector3(2500, 0, 1500), MissionSpot.SpotPlaceType.Ground);
-		Spot(spots, "SpotVillage", new Vector3(-2500, 0, 2000), MissionSpot.SpotPlaceType.Ground);
-		Spot(spots, "SpotIsland", new Vector3(1500, 0, -3000), MissionSpot.SpotPlaceType.Ground);
-		Spot(spots, "SpotLake", new Vector3(-2000, 0, -2500), MissionSpot.SpotPlaceType.Water);
-		Spot(spots, "SpotHarbor", new Vector3(3000, 0, -1000), MissionSpot.SpotPlaceType.Water);
+		LandingSpot(spots, "SpotAirport", new Vector3(0, 0, 0), MissionSpot.SpotPlaceType.Ground);
+		LandingSpot(spots, "SpotFarm", new Vector3(2500, 0, 1500), MissionSpot.SpotPlaceType.Ground);
+		LandingSpot(spots, "SpotVillage", new Vector3(-2500, 0, 2000), MissionSpot.SpotPlaceType.Ground);
+		LandingSpot(spots, "SpotIsland", new Vector3(1500, 0, -3000), MissionSpot.SpotPlaceType.Ground);
+		LandingSpot(spots, "SpotLake", new Vector3(-2000, 0, -2500), MissionSpot.SpotPlaceType.Water);
+		LandingSpot(spots, "SpotHarbor", new Vector3(3000, 0, -1000), MissionSpot.SpotPlaceType.Water);
 		Object("FlightShortcut", null, typeof(FlightShortcut));
-		LevelObjects(LevelScreens());
+		// The world (example/World.cs): balloons, air currents near six points, traffic circling the airfield, a tanker.
+		Balloons(null, 20);
+		AirCurrents(null, new Vector3(-2000, 0, -1000), new Vector3(2000, 0, -1000), new Vector3(0, 0, 1500), new Vector3(-3000, 0, 3000),
+			new Vector3(3000, 0, 3000), new Vector3(0, 0, -4000));
+		Vector3[] circuit = { new Vector3(0, 1, 1), new Vector3(1, 1, 0), new Vector3(0, 1, -1), new Vector3(-1, 1, 0), new Vector3(0, 1, 1) };
+		AiTraffic(null, "Traffic", 45, circuit.Select(p => p * 800 - new Vector3(0, 500, 0)).ToArray());
+		Tanker(null, 120, circuit.Select(p => p * 3000 - new Vector3(0, 1500, 0)).ToArray());
+		Object("WorldShortcut", null, typeof(WorldShortcut));
+		FreeFlightObjects(LevelScreens());
 	}
 
 	/// A solid box on the "Water" layer whose top is the surface at the centre's height.
-	static void Water(string name, Vector3 surface)
+	static void WaterBox(string name, Vector3 surface)
 	{
 		GameObject water = Object(name);
 		water.layer = LayerMask.NameToLayer("Water");
@@ -70,7 +79,7 @@ public static partial class Scenes
 
 	/// A rescue or drop area: a tall trigger capsule on the Ignore Raycast layer, then the area (a rescue area
 	/// has one hidden character to place).
-	static T Area<T>(int number, Vector3 position, float radius) where T : MissionArea
+	static T ObjectiveArea<T>(int number, Vector3 position, float radius) where T : MissionArea
 	{
 		bool isRescue = typeof(T) == typeof(RescueArea);
 		GameObject go = Object((isRescue ? "RescueArea" : "DropArea") + number);
@@ -93,7 +102,7 @@ public static partial class Scenes
 
 	/// A landing spot named after its localization key: a trigger box over the runway, its radar marker, the
 	/// spawn point on the runway (the airplane's origin 1.6 above the surface) and the icon per mission type.
-	static void Spot(GameObject parent, string key, Vector3 position, MissionSpot.SpotPlaceType type)
+	static void LandingSpot(GameObject parent, string key, Vector3 position, MissionSpot.SpotPlaceType type)
 	{
 		GameObject spot = Object(key, parent);
 		spot.transform.position = position;
@@ -176,8 +185,8 @@ public static partial class Scenes
 	}
 
 	/// The spawner with its four (disabled) controllers, the map's bounds, the radio, the checkpoints
-	/// (auto-saved in free flight) and, made last so that everything it reads is awake, the level controller.
-	static void LevelObjects(GameObject root)
+	/// (auto-saved in free flight) and the level controller wired to the screens.
+	static void FreeFlightObjects(GameObject root)
 	{
 		GameObject spawner = Object("AirplaneSpawner", null, typeof(AirplaneSpawner));
 		foreach (Type controller in new[] { typeof(ArcadeAirplaneController), typeof(SimulationAirplaneController), typeof(KeyboardAirplaneController), typeof(AutoAirplaneController) })
@@ -219,13 +228,25 @@ public class FlightShortcut : MonoBehaviour
 {
 	public void LandAt(string spot)
 	{
-		Transform point = GameObject.Find(spot).GetComponent<MissionSpot>().AirplaneSpawnPoint;
+		GameObject found = GameObject.Find(spot);
+		if (found == null || found.GetComponent<MissionSpot>() == null)
+		{
+			Debug.Log("no spot " + spot);
+			return;
+		}
+		Transform point = found.GetComponent<MissionSpot>().AirplaneSpawnPoint;
 		FindObjectOfType<Airplane>().RestoreSnapshot(new AirplaneSnapshot(point.position, point.rotation, Vector3.zero, 0f, Airplane.State.LandingReduceSpeed));
 	}
 
 	public void FlyToObjective()
 	{
-		Vector3 at = FindObjectOfType<FreeFlightController>().GetObjective().MapPosition() + new Vector3(0, 200, -300);
+		FreeFlightObjective objective = FindObjectOfType<FreeFlightController>().GetObjective();
+		if (objective == null)
+		{
+			Debug.Log("no objective running");
+			return;
+		}
+		Vector3 at = objective.MapPosition() + new Vector3(0, 200, -300);
 		FindObjectOfType<Airplane>().RestoreSnapshot(new AirplaneSnapshot(at, Quaternion.identity, new Vector3(0, 0, 40), 1f, Airplane.State.Flying));
 	}
 

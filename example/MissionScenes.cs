@@ -1,7 +1,8 @@
 // The host's part: the mission scenes the missions' data names (Tutorial, Checkpoints, Airport), built as blank
 // placeholders: flat ground on the "Terrain" layer, airports with their runways, the mission's objectives in order
 // (waypoints and rings, checkpoints, the landing), bonus stars, and the level's objects and screens.
-// The airplane starts on the home runway at the origin heading north (+z).
+// The home runway is centred on the origin, north-south; the airplane starts at its south end heading north (+z), or
+// in the air south of it (the missions gliders fly).
 using System.Linq;
 using UnityEngine;
 using static Build;
@@ -29,10 +30,10 @@ public static partial class Scenes
 	static void BuildTutorial()
 	{
 		MissionController mission = Mission(0f, 0f);
-		RadioMsg welcome = ScriptableObject.CreateInstance<RadioMsg>();
+		RadioMsg welcome = ScriptableObject.CreateInstance<RadioMsg>(), first = ScriptableObject.CreateInstance<RadioMsg>();
 		welcome.Init("Welcome to your first flight!", 4f, false, false, false, true);
-		Set(Area(mission, "Objective1", new Vector3(0, 60, 100), 50, "Take off and fly through the waypoint ahead"),
-			"_radioMessages", new System.Collections.Generic.List<RadioMsg> { welcome });
+		first.Init("Take off and fly through the waypoint ahead", 6f, false, true, false, true);
+		Set(Area(mission, "Objective1", new Vector3(0, 60, 100), 50, first.Message), "_radioMessages", new System.Collections.Generic.List<RadioMsg> { welcome, first });
 		Checkpoint(1, Climb(650), 80);
 		Area(mission, "Objective2", Climb(950), 60, "Fly through the ring");
 		Area(mission, "Objective3", new Vector3(590, 160, 500), 80, "Turn right and fly back south through the ring");
@@ -42,31 +43,33 @@ public static partial class Scenes
 		MissionObjects(new Vector3(0, 0, 1000), new Vector2(8000, 8000));
 	}
 
-	/// A race against the clock: every ring and checkpoint in a line north of the airfield in 90 seconds, under a
-	/// ceiling of 800 m; a star in each ring.
+	/// A race against the clock from an airborne start: three rings in a line north of the airfield in 90 seconds,
+	/// a checkpoint before the second and the third, under a ceiling of 800 m; a star in each ring.
 	static void BuildCheckpoints()
 	{
-		MissionController mission = Mission(90f, 800f);
-		float[] rings = { 450, 1050, 1650 };
+		MissionController mission = Mission(90f, 800f, new Vector3(0, 300, -1000));
+		float[] rings = { 0, 700, 1400 };
 		for (int i = 0; i < rings.Length; i++)
 		{
-			Area(mission, "Ring" + (i + 1), Climb(rings[i]), 60, "Fly through ring " + (i + 1) + " of " + rings.Length);
-			Star(Climb(rings[i]));
-			if (i > 0) Checkpoint(i, Climb(rings[i] - 300), 80);
+			Area(mission, "Ring" + (i + 1), Glide(rings[i]), 60, "Fly through ring " + (i + 1) + " of " + rings.Length);
+			Star(Glide(rings[i] - 100));
+			if (i > 0) Checkpoint(i, Glide(rings[i] - 300), 80);
 		}
 		MissionObjects(new Vector3(0, 0, 1000), new Vector2(6000, 8000));
 	}
 
-	/// Fly north to the neighbouring airport and land on its runway; a star on the way.
+	/// From an airborne start south of the home airfield, fly north to the neighbour airport and land on its
+	/// runway; a star on the way. Rain, turbulence up high and a westward crosswind 4 km east of the route.
 	static void BuildAirportMission()
 	{
-		MissionController mission = Mission(0f, 0f);
+		MissionController mission = Mission(0f, 0f, new Vector3(0, 300, -1000));
 		Vector3 runway = new Vector3(0, 0, 5200);
 		Set(Airport("Neighbour Airport", runway).GetComponent<VisibleOnRadar>(), "_state", MissionRadar.ItemState.Active, "_visibleOutOfView", true);
-		Area(mission, "Objective1", Climb(450), 80, "Take off and head north to the neighbour airport");
+		Area(mission, "Objective1", Glide(1000), 80, "Head north to the neighbour airport");
 		Landing(mission, "Objective2", runway, "Land on the neighbour airport's runway and stop");
-		Star(Climb(1050));
-		MissionObjects(new Vector3(0, 0, 3000), new Vector2(6000, 10000));
+		Star(Glide(2500));
+		Weather(mission, 1f, 0.2f, new Vector3(4000, 1000, 1000), 270);
+		MissionObjects(new Vector3(0, 0, 2500), new Vector2(10000, 10000));
 	}
 
 	/// Where an airplane that took off from the spawn point at full throttle, hands off, is when it passes z.
@@ -75,9 +78,16 @@ public static partial class Scenes
 		return new Vector3(0, 0.2f * (z + 70), z);
 	}
 
+	/// Where an airplane from the airborne start, throttle closed and hands off once the mission starts, is at z.
+	static Vector3 Glide(float z)
+	{
+		return new Vector3(0, 317 - 0.0613f * (z + 15), z);
+	}
+
 	/// The ground, the main camera, the home airport with the spawn point at the south end of its runway, the
-	/// overview camera and the mission (its time limit and ceiling, 0 for none).
-	static MissionController Mission(float time, float ceiling)
+	/// overview camera and the mission (its time limit and ceiling, 0 for none; an airborne start, heading north at
+	/// 40 m/s and full throttle, for the missions gliders fly).
+	static MissionController Mission(float time, float ceiling, Vector3? airborne = null)
 	{
 		Physics.GroundHeight = 0f;
 		Physics.GroundLayer = LayerMask.NameToLayer("Terrain");
@@ -91,8 +101,14 @@ public static partial class Scenes
 		GameObject overview = Object("OverviewCamera");
 		overview.transform.position = new Vector3(-200, 80, -700);
 		overview.transform.rotation = Quaternion.Euler(10, 20, 0);
+		AirplaneStart start = null;
+		if (airborne != null)
+		{
+			start = Child<AirplaneStart>(null, "AirplaneStart");
+			start.transform.position = airborne.Value;
+		}
 		return Child<MissionController>(null, "Mission", "_overviewCameraPosition", overview.transform, "_airplaneSpawnPoint", spawn.transform,
-			"_missionTime", time, "_maxAllowedAltitude", ceiling);
+			"_airplaneStart", start, "_missionTime", time, "_maxAllowedAltitude", ceiling);
 	}
 
 	/// An airport on the radar with its runway (1200 m north-south, centred there, at ground height).
@@ -177,6 +193,10 @@ public static partial class Scenes
 		MissionCompleteScreen complete = Parts(root.GetComponentInChildren<MissionCompleteScreen>(true),
 			"_star1", "_star2", "_star3", "_rewardLabel", "_videoRewardLabel", "_xpLabel", "_levelLabel", "_xpBar");
 		Button(complete.gameObject, "ContinueButton", complete.Continue);
+		for (int i = 1; i <= 3; i++)
+		{
+			((GameObject)Field(typeof(MissionCompleteScreen), "_star" + i).GetValue(complete)).AddComponent<UILabel>().text = "Star " + i;
+		}
 		Parts(root.GetComponentInChildren<LevelUpPopup>(true), "_levelLabel");
 		Parts(root.GetComponentInChildren<AirplaneOffer>(true), "_title", "_image");
 

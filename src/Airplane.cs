@@ -50,6 +50,8 @@ public class Airplane : MonoBehaviour
 	/// Floats: can sit on water (a land airplane crashes there).
 	[SerializeField] private bool _landOnWater;
 	[SerializeField] private float _wingSpan = 10f;
+	/// Left in place of the model at a crash (its Exploder scatters the parts), from the scene's pool.
+	[SerializeField] private GameObject _wreckPrefab;
 
 	private Rigidbody _body;
 	private ControlSurface[] _surfaces;
@@ -67,6 +69,7 @@ public class Airplane : MonoBehaviour
 	private Vector3 _pausedVelocity;
 	private Vector3 _pausedSpin;
 	private DropObject _dropObject;
+	private GameObject _wreck;
 
 	public event Action<Airplane, State, State> EventStateChanged;
 	public event Action EventEnterDropZone;
@@ -243,6 +246,7 @@ public class Airplane : MonoBehaviour
 	{
 		Resume();
 		StopAllCoroutines();
+		Wreck(false);
 		_cutscene = false;
 		_body.isKinematic = false;
 		transform.position = snapshot.Position;
@@ -253,6 +257,26 @@ public class Airplane : MonoBehaviour
 		_throttle = _targetThrottle = snapshot.Throttle;
 		_contact = GetRelativeAltitude() < ContactHeight;
 		SetState(snapshot.State);
+	}
+
+	/// A crash takes the wreck from the scene's pool in place of the model; a restore gives it back.
+	void Wreck(bool crashed)
+	{
+		if (_wreckPrefab == null || crashed == (_wreck != null))
+		{
+			return;
+		}
+		if (crashed)
+		{
+			_wreck = (GameObject)Framework.SceneGameObjectPool.Pool.Instantiate(_wreckPrefab, transform.position, transform.rotation);
+			_wreck.GetComponentInChildren<Exploder>(true).gameObject.SetActive(true);
+		}
+		else
+		{
+			Framework.SceneGameObjectPool.Pool.Destroy(_wreck);
+			_wreck = null;
+		}
+		_model.SetActive(!crashed);
 	}
 
 	/// The pose and motion now, for RestoreSnapshot (a crash is saved as flying).
@@ -378,6 +402,7 @@ public class Airplane : MonoBehaviour
 		{
 			_enginesOn = false;
 			_throttle = _targetThrottle = 0f;
+			Wreck(true);
 			SetState(State.Crashed);
 			return;
 		}

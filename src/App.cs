@@ -41,6 +41,7 @@ public class App : Framework.AppBase<App>
 	RouletteManager _rouletteManager;
 	ScreenOverlay _screenOverlay;
 	string _levelLoading;
+	float _levelRequested;
 	float _sessionStart;
 
 	public static event Action<string, int> LevelLoaded;
@@ -148,8 +149,9 @@ public class App : Framework.AppBase<App>
 
 	void Update()
 	{
-		// The level's scene counts as loaded once its scripts have started: one frame after the load.
-		if (_levelLoading != null && Application.loadedLevelName == _levelLoading && Time.timeSinceLevelLoad > 0)
+		// The level's scene counts as loaded once its scripts have started: one frame after the load (which a
+		// restart of the same scene makes after the request).
+		if (_levelLoading != null && Application.loadedLevelName == _levelLoading && Time.timeSinceLevelLoad > 0 && Time.time - Time.timeSinceLevelLoad > _levelRequested - 0.01f)
 		{
 			string scene = _levelLoading;
 			_levelLoading = null;
@@ -218,6 +220,7 @@ public class App : Framework.AppBase<App>
 		PlayerPrefs.SetInt("RouletteCount", PlayerPrefs.GetInt("RouletteCount", 0) + 1);
 		PlayerPrefs.SetInt("OneTimeOfferCount", PlayerPrefs.GetInt("OneTimeOfferCount", 0) + 1);
 		Instance._levelLoading = level.SceneName;
+		Instance._levelRequested = Time.time;
 		Application.LoadLevel(level.SceneName);
 	}
 
