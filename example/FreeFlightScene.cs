@@ -193,7 +193,8 @@ public static partial class Scenes
 		{
 			((Behaviour)spawner.AddComponent(controller)).enabled = false;
 		}
-		Child<MapBounds>(null, "MapBounds", "_size", new Vector2(14000, 14000));
+		// 30 km: Balloon.PlaceRandom spreads the balloons over ±15 km.
+		Child<MapBounds>(null, "MapBounds", "_size", new Vector2(30000, 30000));
 		GameObject level = Object("LevelController", null, typeof(AudioSource));
 		Set(level.AddComponent<LevelController>(),
 			"_homeScreen", root.GetComponentInChildren<HomeScreen>(true), "_hudScreen", root.GetComponentInChildren<HudScreen>(true),

@@ -35,6 +35,7 @@ public class Balloon : MonoBehaviour {
 		if ( !_active || collider.tag != AirplanecolliderTag  )
 			return;
 
+		_active = false;
 		MoveToTarget( collider.transform );
 		if (EventAquired != null )
 			EventAquired(Id);

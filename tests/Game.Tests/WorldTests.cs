@@ -52,7 +52,9 @@ public class WorldTests : GameTest
 		Assert.True(balloons.Select(b => b.transform.position.y).Distinct().Count() > 10);
 		int coins = App.User.SoftCurrency, xp = App.User.XP;
 		Shortcut("FlyToBalloon");
-		Engine.Run(5);
+		for (int i = 0; i < 300 && App.User.TotalLoons == 0; i++) Frames(1);
+		FlyAt(Plane.Position - new Vector3(0, 0, 20));
+		Engine.Run(2);
 		Assert.Equal(19, Object.FindObjectsOfType<Balloon>().Length);
 		Assert.Equal(coins + 100, App.User.SoftCurrency);
 		Assert.Equal(xp + 5, App.User.XP);
