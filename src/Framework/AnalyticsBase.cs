@@ -3,8 +3,17 @@ using UnityEngine;
 
 namespace Framework
 {
+	/// The analytics service's logger, made by AnalyticsBase.CreateLogger.
+	public interface IAnalyticsLogger
+	{
+		bool IsSmart { get; }
+		void LogEvent(string eventId, bool timed);
+		void LogEvent(string eventId, Dictionary<string, object> parameters, bool timed);
+		void PurchaseItemWithValue(string itemId, float price, string currency);
+	}
+
 	/// Base of the game's analytics: one instance made on first use, with the service's logger and the
-	/// parameters every event starts from. IAnalyticsLogger is declared with the logger's stand-in.
+	/// parameters every event starts from.
 	public abstract class AnalyticsBase<T> where T : AnalyticsBase<T>, new()
 	{
 		static T _instance;

@@ -1,21 +1,10 @@
 // Stand-in for the Topaz Android analytics service: it records each event with its parameters and prints it
-// ("[analytics] id {k=v,...}"). IAnalyticsLogger, the studio Framework's logger contract that the service's
-// plugin implements, is declared here because the stand-ins are built before the game's code.
+// ("[analytics] id {k=v,...}"). It implements the game's Framework.IAnalyticsLogger, so Game.csproj compiles
+// this folder.
 // Written for this project from how the game's scripts call it.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-namespace Framework
-{
-	public interface IAnalyticsLogger
-	{
-		bool IsSmart { get; }
-		void LogEvent(string eventId, bool timed);
-		void LogEvent(string eventId, Dictionary<string, object> parameters, bool timed);
-		void PurchaseItemWithValue(string itemId, float price, string currency);
-	}
-}
 
 public class TopazAndroidAnalyticsLogger : Framework.IAnalyticsLogger
 {
