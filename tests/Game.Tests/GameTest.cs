@@ -5,12 +5,13 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// Each test starts from a fresh engine and an empty data folder of its own.
+/// Each test starts from a fresh engine, the same random draws and an empty data folder of its own.
 public abstract class GameTest : IDisposable
 {
 	protected GameTest()
 	{
 		Engine.Reset();
+		UnityEngine.Random.InitState(7);
 		Application.dataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
 
