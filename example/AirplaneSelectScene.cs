@@ -14,11 +14,8 @@ public static partial class Scenes
 
 	static void BuildAirplaneSelect()
 	{
-		GameObject target = Object("CameraTarget");
 		GameObject spawn = Object("SpawnPoint");
-		TouchController touch = Child<TouchController>(null, "TouchArea");
-		HangarCamera camera = Set(Camera("HangarCamera", null, true).AddComponent<HangarCamera>(),
-			"_touchController", touch, "_cameraTarget", target.transform);
+		HangarCamera camera = HangarCamera();
 
 		GameObject root = UIRoot();
 		TopBar(root);

@@ -77,11 +77,8 @@ public static partial class Scenes
 	/// The home hangar: the airplane on its spawn point, the orbiting camera and the menu screens.
 	static void BuildHome()
 	{
-		GameObject target = Object("CameraTarget");
 		GameObject spawn = Object("SpawnPoint");
-		TouchController touch = Child<TouchController>(null, "TouchArea");
-		HangarCamera camera = Set(Camera("HangarCamera", null, true).AddComponent<HangarCamera>(),
-			"_touchController", touch, "_cameraTarget", target.transform);
+		HangarCamera camera = HangarCamera();
 
 		GameObject root = UIRoot();
 		HangarScreen hangar = Screen<HangarScreen>(root);
@@ -105,6 +102,13 @@ public static partial class Scenes
 		Set(Child<HomeUIController>(root, "HomeBackground"),
 			"_hangarCamera", camera, "_spawnPoint", spawn.transform,
 			"_startPlane", Resources.Load<AirplaneData>("Airplanes/Starter"), "_downloadStatus", status);
+	}
+
+	/// The hangar's main camera, orbiting its target as the touch area is dragged.
+	public static HangarCamera HangarCamera()
+	{
+		return Set(Camera("HangarCamera", null, true).AddComponent<HangarCamera>(),
+			"_touchController", Child<TouchController>(null, "TouchArea"), "_cameraTarget", Object("CameraTarget").transform);
 	}
 
 	/// The info popup with its three buttons wired as the inspector did.
