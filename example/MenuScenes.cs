@@ -69,6 +69,7 @@ public static partial class Scenes
 		GameObject play = Button(video.gameObject, "VideoBonusButton", video.Play).gameObject;
 		play.AddComponent<UISprite>();
 		Set(video, "_playButton", play);
+		Set(briefing, "_videoPlayer", video);
 
 		Lottery(root);
 		Popup(root);

@@ -6,6 +6,7 @@ public class MissionBriefingController : UIScreen
 {
 	[SerializeField] private MissionSummaryPanel _summaryPanel;
 	[SerializeField] private MissionDownloadStatus _downloadStatus;
+	[SerializeField] private VideoPlayer _videoPlayer;
 
 	TopBarController _topbar;
 	MissionData _mission;
@@ -19,6 +20,8 @@ public class MissionBriefingController : UIScreen
 	public override void Show()
 	{
 		base.Show();
+		_videoPlayer.gameObject.SetActive(false);
+		_videoPlayer.Show();
 		_mission = App.User.Regions.SelectedLevel as MissionData;
 		_summaryPanel.SetInfo(_mission);
 	}

@@ -53,6 +53,11 @@ public class WidgetFreeCoins : MonoBehaviour
     public void PlayVideoAd()
     {
         Debug.Log("+++ WidgetFreeCoins.PlayVideoAd() : Void");
+        if (_managerIconVideoOrSurvey.IsSurvey)
+        {
+            App.Ads.ShowVideo(HandleVideoAdFinished);
+            return;
+        }
         Adunion4Unity.Instance.ShowVideoAd("14");
         AdVedioCallBack.Instance.SetCallback(VideoCallBack);
     }

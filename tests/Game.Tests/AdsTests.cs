@@ -43,6 +43,7 @@ public class AdsTests : ServerTest
 	[Fact]
 	public void FreeCoinsPlayAVideoAddTheCoinsAndOfferOneMore()
 	{
+		Serve(j => j["BRIBEVELPickFu"]["Enabled"] = false);
 		Start();
 		int coins = App.User.SoftCurrency;
 		Host.Tap("FreeCoinsButton");
@@ -56,25 +57,23 @@ public class AdsTests : ServerTest
 	}
 
 	[Fact]
-	public void TheVideoBonusShowsItsPercentagePlaysAVideoAndCountsMissionsDown()
+	public void TheBriefingOffersTheVideoBonusOnceEveryMissionsIntervalAndPlaysItsVideo()
 	{
 		Start();
-		GameObject button = new GameObject("PlayButton", typeof(UIButton), typeof(UISprite));
-		VideoPlayer player = Make<VideoPlayer>(v => Build.Set(v, "_playButton", button, "_whiteBoxTween", button.AddComponent<TweenAlpha>()));
-		Assert.Equal("+50%", Get<UILabel>(player, "_percentageLabel").text);
-		player.Play();
+		App.GotoModeSelect(App.User.Regions[0]);
+		Engine.Run(1);
+		Host.Tap("Mission0_0");
+		Assert.Contains("+50%", Host.Screen());
+		Host.Tap("VideoBonusButton");
 		Engine.Run(1);
 		Assert.True(App.User.VideoRewardAvailable);
-		player.gameObject.SetActive(false);
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 3; i++)
 		{
+			Host.Tap("CloseBriefingButton");
 			App.User.HasCompletedMission = true;
-			player.Show();
-			Assert.Equal(1 - i, PlayerPrefs.GetInt("kVideoCounter"));
+			Host.Tap("Mission0_0");
+			Assert.Equal(i == 2, GameObject.Find("VideoBonus") != null);
 		}
-		player.Show();
-		Assert.True(player.gameObject.activeSelf);
-		Assert.Equal(2, PlayerPrefs.GetInt("kVideoCounter"));
 	}
 
 	[Fact]
@@ -88,22 +87,25 @@ public class AdsTests : ServerTest
 			group["maxNumberOfSurveysPerDay"] = 1;
 		});
 		Start();
-		bool? answered = null;
+		int coins = App.User.SoftCurrency;
 		for (int i = 0; i < 3; i++)
 		{
 			PlayerPrefs.SetFloat("keyBRIBEVELPickFuSurveyDay", 0);
 			Engine.Run(2.5f);
 			if (i == 2) break;
 			Assert.Equal("IcoSurvey", GameObject.Find("FreeCoins/spriteIcon").GetComponent<UISprite>().spriteName);
-			Assert.True(App.Ads.ShowVideo(a => answered = a));
+			Host.Tap("FreeCoinsButton");
 			Assert.Contains("question: Which paint job", Host.Screen());
 			Assert.IsNotType<Ads.BRIBEVELPickFu>(App.Ads.NextVideo);
 			Host.Tap(i == 0 ? "PictureAButton" : "CloseButton");
 			Engine.Run(3.5f);
-			Assert.Equal(i == 0, answered);
+			Assert.Equal(coins + 1000, App.User.SoftCurrency);
 			Assert.Null(Object.FindObjectOfType<WidgetBRIBEVELPickFu>());
 		}
 		Assert.IsNotType<Ads.BRIBEVELPickFu>(App.Ads.NextVideo);
+		Host.Tap("FreeCoinsButton");
+		Engine.Run(1);
+		Assert.Equal(coins + 2000, App.User.SoftCurrency);
 		Assert.Equal(4, Server.Requests.Count(r => r.Contains("/pickfu/") && r.EndsWith(" 200")));
 		Assert.Equal("red", Logged("BRIBEVELPickFuAnswer").Single().Parameters["Answer"]);
 		Assert.Equal(1, PlayerPrefs.GetInt("keyBRIBEVELPickFuSurveyCounterCurrentDay"));
