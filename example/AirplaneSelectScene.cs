@@ -31,9 +31,28 @@ public static partial class Scenes
 		AirplaneSelectUIController screen = Child<AirplaneSelectUIController>(root, "AirplaneSelectScreen");
 		BuyButton buy = null;
 		buy = Button(screen.gameObject, "BuyButton", () => buy.ButtonPress()).gameObject.AddComponent<BuyButton>();
+		GameObject offerGroup = Object("Offer", buy.gameObject);
+		Set(buy, "_Offer", offerGroup, "_percentage", Child<UILabel>(offerGroup, "percentage"), "_originalPrice", Child<UILabel>(offerGroup, "originalPrice"));
+		GameObject specific = Object("specificMissionsButton", screen.gameObject);
+		Child<UILabel>(specific, "specificMissionsLabel");
 		UIScrollView list = Child<UIScrollView>(screen.gameObject, "AirplaneList");
 		list.horizontalScrollBar = Child<UIScrollBar>(screen.gameObject, "AirplaneListScrollBar");
-		AirplaneDownloadStatus status = Child<AirplaneDownloadStatus>(screen.gameObject, "DownloadStatus");
+		AirplaneDownloadStatus status = DownloadStatus(screen.gameObject);
+		GameObject info = Object("infoWindow", screen.gameObject);
+		Set(screen,
+			"_infoWindow", info, "_seatsLabel", Child<UILabel>(info, "seatsLabel"), "_maxSpeedBar", Child<UIProgressBar>(info, "maxSpeedBar"),
+			"_handlingBar", Child<UIProgressBar>(info, "handlingBar"), "_weightBar", Child<UIProgressBar>(info, "weightBar"),
+			"_hangarCamera", camera, "_spawnPoint", spawn.transform, "_buyButton", buy, "_specificMissionsButton", specific,
+			"_equipButton", Button(screen.gameObject, "EquipButton", screen.EquipAirplane).gameObject,
+			"_listItem", AirplaneButtonPrefab(), "_listAnchor", list,
+			"_buyParticle", Child<ParticleSystem>(screen.gameObject, "BuyParticle"),
+			"_airplaneDownloadStatus", status);
+	}
+
+	/// An airplane's download status with its parts under its root: the progress, or the error it met.
+	static AirplaneDownloadStatus DownloadStatus(GameObject parent)
+	{
+		AirplaneDownloadStatus status = Child<AirplaneDownloadStatus>(parent, "DownloadStatus");
 		GameObject shown = Object("StatusRoot", status.gameObject), progress = Object("progressRoot", shown), errors = Object("errorRoot", shown);
 		UILabel noConnection = Child<UILabel>(errors, "NoConnection"), failed = Child<UILabel>(errors, "DownloadFailed");
 		noConnection.text = "No internet connection";
@@ -41,15 +60,7 @@ public static partial class Scenes
 		Set(status, "_root", shown, "_progressRoot", progress, "_errorRoot", errors,
 			"_progressBar", Child<UIProgressBar>(progress, "progressBar"), "_progressLabel", Child<UILabel>(progress, "progressLabel"),
 			"_errorNoConnectionLabel", noConnection, "_errorDownloadLabel", failed);
-		GameObject info = Object("infoWindow", screen.gameObject);
-		Set(screen,
-			"_infoWindow", info, "_seatsLabel", Child<UILabel>(info, "seatsLabel"), "_maxSpeedBar", Child<UIProgressBar>(info, "maxSpeedBar"),
-			"_handlingBar", Child<UIProgressBar>(info, "handlingBar"), "_weightBar", Child<UIProgressBar>(info, "weightBar"),
-			"_hangarCamera", camera, "_spawnPoint", spawn.transform, "_buyButton", buy,
-			"_equipButton", Button(screen.gameObject, "EquipButton", screen.EquipAirplane).gameObject,
-			"_listItem", AirplaneButtonPrefab(), "_listAnchor", list,
-			"_buyParticle", Child<ParticleSystem>(screen.gameObject, "BuyParticle"),
-			"_airplaneDownloadStatus", status);
+		return status;
 	}
 
 	/// The template of the list's buttons: one copy per airplane, named after the airplane it shows.
@@ -60,12 +71,13 @@ public static partial class Scenes
 			AirplaneButton button = go.AddComponent<AirplaneButton>();
 			go.AddComponent<BoxCollider2D>().size = new Vector2(200, 120);
 			UILabel title = Child<UILabel>(go, "Title");
+			GameObject offer = Object("offer", go);
 			GameObject powerup = Object("PowerupThumbnail", go, typeof(UITexture), typeof(UIButton), typeof(TapCalls));
 			GameObject lottery = Object("LotteryIcon", go, typeof(UIButton), typeof(TapCalls));
 			Set(powerup.GetComponent<TapCalls>(), "_target", button, "_method", "PowerupThumbnailPressed");
 			Set(lottery.GetComponent<TapCalls>(), "_target", button, "_method", "LotteryIconPressed");
 			Set(go.AddComponent<NamedAfterLabel>(), "_label", title);
-			Set(button, "_titleLabel", title, "_powerupThumbnail", powerup, "_lotteryIcon", lottery);
+			Set(button, "_titleLabel", title, "_powerupThumbnail", powerup, "_lotteryIcon", lottery, "_offer", offer, "_offerLabel", Child<UILabel>(offer, "offerLabel"));
 		});
 	}
 

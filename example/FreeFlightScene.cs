@@ -134,6 +134,8 @@ public static partial class Scenes
 		Set(radar, "_radarAnchor", Object("RadarAnchor", radar.gameObject).transform, "_radarIcon", radarIcon,
 			"_alertTweener", Child<TweenAlpha>(radar.gameObject, "RadarAlert"));
 		UIProgressBar throttle = Child<UIProgressBar>(h, "ThrottleBar");
+		throttle.value = 0;
+		throttle.onChange.Add(new EventDelegate(hud.ThrottleChanged));
 		throttle.gameObject.AddComponent<UISprite>();
 		GameObject flyAgain = Object("GliderFlyAgainButton", h, typeof(TweenAlpha), typeof(TweenScale));
 		flyAgain.AddComponent<UIButton>().onClick.Add(new EventDelegate(hud.GliderFlyAgainPressed));

@@ -176,9 +176,6 @@ public static partial class Scenes
 			Set(Child<ObjectEnablerTip>(root, LevelTips[i, 0]), "_tipObject", text.gameObject);
 		}
 		HudScreen hud = root.GetComponentInChildren<HudScreen>(true);
-		UIProgressBar throttle = (UIProgressBar)Field(typeof(HudScreen), "_throttleBar").GetValue(hud);
-		throttle.value = 0;
-		throttle.onChange.Add(new EventDelegate(hud.ThrottleChanged));
 		Button(hud.gameObject, "TimeScaleButton", hud.ToggleTimeScale);
 		Button(hud.gameObject, "RadarScaleButton", hud.ChangeRadarSize);
 

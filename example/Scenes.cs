@@ -13,11 +13,20 @@ public static partial class Scenes
 
 	public static readonly string[] Airplanes = { "Starter", "Cub", "Seaplane", "Glider", "Jet" };
 
+	/// The hangar's bars (max speed, handling, weight; 0 to 1) as each flies (Prefabs.cs, its data's cruise speeds): the
+	/// Jet (2000 kg, 8000 thrust) fastest and heaviest, slowest to turn on the same wings; the Glider, no engine, slowest.
+	static readonly Dictionary<string, float[]> HangarFigures = new Dictionary<string, float[]>
+	{
+		{ "Starter", new[] { 0.63f, 1f, 0.5f } }, { "Cub", new[] { 0.63f, 1f, 0.5f } }, { "Seaplane", new[] { 0.6f, 1f, 0.5f } },
+		{ "Glider", new[] { 0.47f, 1f, 0.5f } }, { "Jet", new[] { 1f, 0.5f, 1f } },
+	};
+
 	public static void Register()
 	{
 		foreach (string airplane in Airplanes)
 		{
-			Resources.Register("Prefabs/Hangar/" + airplane, Engine.Prefab(airplane + "Hangar", go => go.AddComponent<HangarAirplane>()));
+			Resources.Register("Prefabs/Hangar/" + airplane, Engine.Prefab(airplane + "Hangar", go => Set(go.AddComponent<HangarAirplane>(),
+				"_maxSpeed", HangarFigures[airplane][0], "_handling", HangarFigures[airplane][1], "_weight", HangarFigures[airplane][2])));
 		}
 		Resources.Register("WidgetBRIBEVELPickFu", Engine.Prefab("WidgetBRIBEVELPickFu", go =>
 		{
@@ -81,6 +90,7 @@ public static partial class Scenes
 		HangarCamera camera = HangarCamera();
 
 		GameObject root = UIRoot();
+		TopBar(root);
 		HangarScreen hangar = Screen<HangarScreen>(root);
 		Child<NewsAlert>(hangar.gameObject, "NewsAlert");
 		WidgetFreeCoins freeCoins = Child<WidgetFreeCoins>(hangar.gameObject, "FreeCoins", "stringButtonLocal", "Home");
@@ -98,7 +108,7 @@ public static partial class Scenes
 		Set(coins, "coinItems", CoinCards(coins.transform));
 		Popup(root);
 
-		AirplaneDownloadStatus status = Child<AirplaneDownloadStatus>(root, "DownloadStatus");
+		AirplaneDownloadStatus status = DownloadStatus(root);
 		Set(Child<HomeUIController>(root, "HomeBackground"),
 			"_hangarCamera", camera, "_spawnPoint", spawn.transform,
 			"_startPlane", Resources.Load<AirplaneData>("Airplanes/Starter"), "_downloadStatus", status);

@@ -30,6 +30,8 @@ public class AirplaneSelectTests : GameTest
 
 	static string Model() { return Object.FindObjectOfType<HangarAirplane>()?.name; }
 
+	static float[] Bars() { return new[] { "maxSpeedBar", "handlingBar", "weightBar" }.Select(b => GameObject.Find(b).GetComponent<UIProgressBar>().value).ToArray(); }
+
 	/// The remote config as the game's server would send it, once the download at start is over.
 	public static void RemoteConfig(string json)
 	{
@@ -52,7 +54,7 @@ public class AirplaneSelectTests : GameTest
 		Assert.Equal(new[] { "Cub", "Glider", "Jet", "Seaplane", "Starter" }, Object.FindObjectsOfType<AirplaneButton>().Select(b => b.name));
 		Assert.NotNull(GameObject.Find("Starter/ownedGroup"));
 		Assert.Null(GameObject.Find("Glider/ownedGroup"));
-		Assert.Equal("25%", Text("Glider/offerLabel"));
+		Assert.Equal("25%", Text("Glider/offer/offerLabel"));
 		Assert.Null(GameObject.Find("Jet/offer"));
 		Open(Level(1, 0));
 		Assert.Equal(new[] { "Seaplane" }, Object.FindObjectsOfType<AirplaneButton>().Select(b => b.name));
@@ -65,10 +67,15 @@ public class AirplaneSelectTests : GameTest
 		Open(Level(0, 0));
 		Assert.Equal("StarterHangar(Clone)", Model());
 		Assert.Equal("2", Text("seatsLabel"));
+		float[] starter = Bars();
 		Host.Tap("Cub");
 		Assert.Equal("CubHangar(Clone)", Model());
 		Assert.Equal("4", Text("seatsLabel"));
 		Assert.Equal("1,000", Text("BuyButton/price"));
+		PlayerPrefs.SetInt("Bundles.Ready.airplane.jet", 1);
+		Host.Tap("Jet");
+		float[] jet = Bars();
+		Assert.True(jet[0] > starter[0] && jet[1] < starter[1] && jet[2] > starter[2]);
 	}
 
 	[Fact]

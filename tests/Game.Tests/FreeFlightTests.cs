@@ -70,6 +70,9 @@ public class FreeFlightTests : GameTest
 		var objective = (PassengersObjective)Accept(1);
 		Assert.Equal(objective.ProgressTotal, objective.GetPassengersOnBoard());
 		Assert.Equal(objective.ProgressTotal.ToString(), Labels("passengerFluxLabel")[0]);
+		Host.Call("HudScreen.SetThrottle", new[] { "1" });
+		Engine.Run(5);
+		Assert.True(Active<Airplane>().rigidbody.velocity.magnitude > 10);
 		int coins = App.User.SoftCurrency, xp = App.User.XP;
 		LandAt(objective._to.name);
 		Assert.Equal(coins + objective.GetReward(), App.User.SoftCurrency);

@@ -72,11 +72,11 @@ public class HomeTests : GameTest
 	[Fact]
 	public void MoreCoinsAndAirplaneSelectOpenTheStoreBoxAndBackReturns()
 	{
-		Active<TopBarController>().MoreCoinsPressed();
+		Host.Tap("MoreCoinsButton");
 		Frames(1);
 		Assert.NotNull(Active<StoreBoxScreen>());
 		Assert.True(GameObject.Find("coinsPage").activeSelf);
-		Active<TopBarController>().BackPressed();
+		Host.Tap("BackButton");
 		Frames(1);
 		Assert.Null(Active<StoreBoxScreen>());
 		Host.Call("HomeUIController.AirplaneSelect", new string[0]);
@@ -114,8 +114,13 @@ public class HomeTests : GameTest
 		App.User.XP = 2500;
 		App.User.Regions[0].Levels[0].Win(true, false, true);
 		App.User.Inventory.Add(Resources.Load<AirplaneData>("Airplanes/Cub"));
+		App.User.SelectedAirplane = Resources.Load<AirplaneData>("Airplanes/Cub");
 		App.SaveGame();
 		Restart();
+		Assert.NotNull(GameObject.Find("progressLabel"));
+		Engine.Run(1);
+		Assert.Equal("CubHangar(Clone)", Active<HangarAirplane>().name);
+		Assert.Null(GameObject.Find("progressLabel"));
 		Assert.Equal(1234, App.User.SoftCurrency);
 		Assert.Equal(3, App.User.Level);
 		Assert.Equal(2, App.User.TotalStars());
