@@ -32,6 +32,7 @@ public static partial class Scenes
 		BuyButton buy = null;
 		buy = Button(screen.gameObject, "BuyButton", () => buy.ButtonPress()).gameObject.AddComponent<BuyButton>();
 		UIScrollView list = Child<UIScrollView>(screen.gameObject, "AirplaneList");
+		list.gameObject.AddComponent<CenterScrollView>();
 		list.horizontalScrollBar = Child<UIScrollBar>(screen.gameObject, "AirplaneListScrollBar");
 		AirplaneDownloadStatus status = Child<AirplaneDownloadStatus>(screen.gameObject, "DownloadStatus");
 		GameObject shown = Object("StatusRoot", status.gameObject), progress = Object("progressRoot", shown), errors = Object("errorRoot", shown);

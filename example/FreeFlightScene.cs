@@ -57,13 +57,14 @@ public static partial class Scenes
 		LandingSpot(spots, "SpotLake", new Vector3(-2000, 0, -2500), MissionSpot.SpotPlaceType.Water);
 		LandingSpot(spots, "SpotHarbor", new Vector3(3000, 0, -1000), MissionSpot.SpotPlaceType.Water);
 		Object("FlightShortcut", null, typeof(FlightShortcut));
-		// The world (example/World.cs): balloons, air currents near six points, traffic circling the airfield, a tanker.
+		// The world (example/World.cs): balloons, air currents near six points, traffic circling the airfield, a tanker, a bridge over the lake.
 		Balloons(null, 20);
 		AirCurrents(null, new Vector3(-2000, 0, -1000), new Vector3(2000, 0, -1000), new Vector3(0, 0, 1500), new Vector3(-3000, 0, 3000),
 			new Vector3(3000, 0, 3000), new Vector3(0, 0, -4000));
 		Vector3[] circuit = { new Vector3(0, 1, 1), new Vector3(1, 1, 0), new Vector3(0, 1, -1), new Vector3(-1, 1, 0), new Vector3(0, 1, 1) };
 		AiTraffic(null, "Traffic", 45, circuit.Select(p => p * 800 - new Vector3(0, 500, 0)).ToArray());
 		Tanker(null, 120, circuit.Select(p => p * 3000 - new Vector3(0, 1500, 0)).ToArray());
+		Bridge(null, new Vector3(-2000, 0, -1850), 1000);
 		Object("WorldShortcut", null, typeof(WorldShortcut));
 		FreeFlightObjects(LevelScreens());
 	}

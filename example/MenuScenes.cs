@@ -50,7 +50,12 @@ public static partial class Scenes
 		MissionSelectController missions = Screen<MissionSelectController>(root, "_listItem", regionItem, "_ComingSoonlistItem", comingSoon, "_crossPromoScreen", crossPromo);
 		UIScrollView list = Child<UIScrollView>(missions.gameObject, "RegionList");
 		list.gameObject.AddComponent<UICenterOnChild>();
-		list.horizontalScrollBar = Child<UIScrollBar>(missions.gameObject, "RegionScrollBar");
+		// The scroll bar's thumb takes drags itself (its collider keeps its size).
+		UIScrollBar bar = Child<NoAutoResizeScrollBar>(missions.gameObject, "RegionScrollBar");
+		UISprite thumb = Child<UISprite>(bar.gameObject, "RegionScrollThumb");
+		thumb.gameObject.AddComponent<BoxCollider>();
+		thumb.width = 1280;
+		list.horizontalScrollBar = Set(bar, "mFG", thumb);
 		Set(missions, "_listAnchor", list);
 		Button(missions.gameObject, "NextButton", missions.Next);
 		Button(missions.gameObject, "PreviousButton", missions.Previous);
@@ -171,6 +176,13 @@ public static partial class Scenes
 			"_possibleOffers", new[] { "Cub", "Glider", "Seaplane" }.Select(a =>
 				Set(new OneTimeOfferScreen.Offer(), "_storeItem", Resources.Load<StoreItem>("Store/Airplane" + a), "_modelScale", 1f)).ToList());
 		Button(offer.gameObject, "OfferBuyButton", offer.ButtonPressed);
+		// The offered airplane's own camera covers the screen area between two markers of the offer, as the UI camera sees them.
+		Camera ui = Camera("UICamera", root).GetComponent<Camera>();
+		ui.orthographic = true;
+		GameObject topLeft = Object("ModelTopLeft", offer.gameObject), bottomRight = Object("ModelBottomRight", offer.gameObject);
+		topLeft.transform.localPosition = new Vector3(-4, 3, 0);
+		bottomRight.transform.localPosition = new Vector3(4, -3, 0);
+		Set(Camera("OfferModelCamera", offer.gameObject).AddComponent<UIViewport>(), "sourceCamera", ui, "topLeft", topLeft.transform, "bottomRight", bottomRight.transform);
 
 		StoreBox(root);
 		CoinsPopUp coins = Screen<CoinsPopUp>(root);

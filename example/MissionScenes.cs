@@ -128,7 +128,12 @@ public static partial class Scenes
 		SphereCollider sphere = go.AddComponent<SphereCollider>();
 		sphere.isTrigger = true;
 		sphere.radius = radius;
-		return Set(go.AddComponent<AreaMissionObjective>(), "_description", description);
+		// Its visual (the ring), shown while it is the current objective: it fades in, then pulses.
+		GameObject visual = Object("Visual", go, typeof(MeshRenderer));
+		Set(visual.AddComponent<AlphaAnimator>(), "shaderColorParamName", "_Color", "_onDisable", new AlphaAnimator.State(),
+			"_onEnable", new AlphaAnimator.State { enable = true, curve = AnimationCurve.Linear(0, 0, 1, 1), speed = 2, alpha2 = 1 },
+			"_onLoop", new AlphaAnimator.State { enable = true, curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)), speed = 1, alpha1 = 1, alpha2 = 0.5f });
+		return Set(go.AddComponent<AreaMissionObjective>(), "_description", description, "_visual", visual);
 	}
 
 	/// The next objective: come to a stop (Landed) inside the box over that runway.
@@ -198,6 +203,9 @@ public static partial class Scenes
 			((GameObject)Field(typeof(MissionCompleteScreen), "_star" + i).GetValue(complete)).AddComponent<UILabel>().text = "Star " + i;
 		}
 		Parts(root.GetComponentInChildren<LevelUpPopup>(true), "_levelLabel");
+		// The ceiling warning's ring empties over the 10 s the airplane may stay above it.
+		GameObject ceiling = root.GetComponentInChildren<WarningMaxAltitude>(true).gameObject;
+		Set(Object("CountDownRing", ceiling, typeof(UISprite)).AddComponent<AutoFillSprite>(), "_curve", AnimationCurve.Linear(0, 1, 10, 0));
 		Parts(root.GetComponentInChildren<AirplaneOffer>(true), "_title", "_image");
 
 		GameObject spawner = Object("AirplaneSpawner", null, typeof(AirplaneSpawner));

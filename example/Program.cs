@@ -50,6 +50,8 @@ public static class Host
 			{
 				case "wait": Engine.Run(Number(words[1])); break;
 				case "tap": Tap(words[1]); break;
+				case "drag": Drag(words[1], new Vector2(Number(words[2]), Number(words[3]))); break;
+				case "pause": Engine.SendAll("OnApplicationPause", bool.Parse(words[1])); break;
 				case "call": Call(words[1], words.Skip(2).ToArray()); break;
 				case "input": SetInput(words); break;
 				case "screen": Console.WriteLine(Screen()); break;
@@ -75,6 +77,19 @@ public static class Host
 			return;
 		}
 		UICamera.Click(go);
+		Engine.Step(Engine.FrameTime);
+	}
+
+	/// A drag over the active object of that name: NGUI sends it OnDrag with the move.
+	public static void Drag(string name, Vector2 delta)
+	{
+		GameObject go = Engine.LiveObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
+		if (go == null)
+		{
+			Console.WriteLine("nothing to drag: " + name);
+			return;
+		}
+		go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 		Engine.Step(Engine.FrameTime);
 	}
 

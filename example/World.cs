@@ -1,6 +1,6 @@
 // The host's part: the world around the flight, built as blank placeholders for the level scenes: balloons,
 // rising air currents, AI traffic on tracks (a tanker with its fuel cable), the weather a mission asks for
-// (turbulence, crosswind, rain) and the wreck an airplane leaves at a crash.
+// (turbulence, crosswind, rain), a bridge to fly under and the wreck an airplane leaves at a crash.
 using UnityEngine;
 using static Build;
 
@@ -41,6 +41,17 @@ public static partial class Scenes
 			current.AddComponent<PushUpAirTrigger>();
 		}
 		return root.AddComponent<PushUpAirCurrents>();
+	}
+
+	/// A bridge with a trigger under its span: flying through it registers the UnderTheBridge achievement.
+	public static TriggerAchievement Bridge(GameObject parent, Vector3 at, float span)
+	{
+		GameObject under = Object("UnderTheBridge", Object("Bridge", parent));
+		under.transform.position = at + new Vector3(0, 15, 0);
+		BoxCollider box = under.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(span, 30, 20);
+		return Set(under.AddComponent<TriggerAchievement>(), "_achievement", Social.AchievementManager.AchievementType.UnderTheBridge);
 	}
 
 	/// An object that follows a Track through the points (a Catmull-Rom path, 8 nodes between two points) at that

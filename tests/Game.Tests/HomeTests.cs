@@ -37,6 +37,15 @@ public class HomeTests : GameTest
 	}
 
 	[Fact]
+	public void DraggingTheTouchAreaTurnsTheHangarCamera()
+	{
+		HangarCamera camera = Active<HangarCamera>();
+		float yaw = Get<float>(camera, "_targetRotationY");
+		GameObject.Find("TouchArea").SendMessage("OnDrag", new Vector2(15, 0));
+		Assert.Equal(yaw + 30, Get<float>(camera, "_targetRotationY"));
+	}
+
+	[Fact]
 	public void OptionsAreSavedAndShownAgainAfterARestart()
 	{
 		Host.Call("HomeUIController.Options", new string[0]);

@@ -165,7 +165,7 @@ public class ServicesTests : ServerTest
 	}
 
 	[Fact]
-	public void ThePushTokenIsPostedAndLocalNotificationsAreScheduledOnPauseAndQuit()
+	public void ThePushTokenIsPostedThePauseSavesAndLocalNotificationsAreScheduledOnPauseAndQuit()
 	{
 		Serve();
 		Start();
@@ -174,7 +174,10 @@ public class ServicesTests : ServerTest
 		Assert.StartsWith("/push.example/apps/flightpilot/notifiers/gcm/device token=token1&user_id=" + App.UserId + "&locale=", Server.Posts.Single());
 		Assert.EndsWith("&tz=&build_n=100", Server.Posts.Single());
 		Assert.Single(Logged("RemoteNotificationTokenSent"));
+		string save = Path.Combine(Application.persistentDataPath, "game.save");
+		File.Delete(save);
 		Engine.SendAll("OnApplicationPause", true);
+		Assert.True(File.Exists(save));
 		Assert.Equal(6, GameNotificationServices.Scheduled.Count(n => n.type == 2 && n.fireUTCDate > DateTime.UtcNow.AddHours(23)));
 		Engine.SendAll("OnApplicationPause", false);
 		Assert.Empty(GameNotificationServices.Scheduled);
@@ -202,23 +205,6 @@ public class ServicesTests : ServerTest
 		Frames(1);
 		Assert.Equal(200, Shader.globalMaximumLOD);
 		Assert.False(App.Quality.LevelFog);
-	}
-
-	[Fact]
-	public void ATriggerExitRegistersItsAchievementAndTheAchievementsViewIsAskedFor()
-	{
-		Start();
-		TriggerAchievement trigger = Make<TriggerAchievement>(t => t.gameObject.AddComponent<BoxCollider>().isTrigger = true);
-		GameObject plane = new GameObject("Plane", typeof(SphereCollider), typeof(Rigidbody));
-		plane.rigidbody.useGravity = false;
-		Frames(2);
-		Assert.False(Get<bool>(trigger, "_registered"));
-		plane.transform.position = Vector3.up * 100;
-		Frames(2);
-		Assert.True(Get<bool>(trigger, "_registered"));
-		int views = UnityEngine.Social.AchievementsUIRequests;
-		Host.Call("HomeUIController.Achievements", new string[0]);
-		Assert.Equal(views + 1, UnityEngine.Social.AchievementsUIRequests);
 	}
 
 	[Fact]

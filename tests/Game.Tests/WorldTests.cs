@@ -64,6 +64,21 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void FlyingUnderTheBridgeRegistersItsAchievementAndTheAchievementsViewIsAskedFor()
+	{
+		int views = UnityEngine.Social.AchievementsUIRequests;
+		Host.Call("HomeUIController.Achievements", new string[0]);
+		Assert.Equal(views + 1, UnityEngine.Social.AchievementsUIRequests);
+		FreeFlight("Jet");
+		TriggerAchievement trigger = Object.FindObjectOfType<TriggerAchievement>();
+		FlyAt(trigger.transform.position - new Vector3(0, 0, 100), 0, 60);
+		Engine.Run(1);
+		Assert.False(Get<bool>(trigger, "_registered"));
+		Engine.Run(2);
+		Assert.True(Get<bool>(trigger, "_registered"));
+	}
+
+	[Fact]
 	public void AirCurrentsLiftAGliderWhileInsideAndAreOffForOtherAirplanes()
 	{
 		FreeFlight("Jet");
