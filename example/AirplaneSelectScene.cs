@@ -36,6 +36,7 @@ public static partial class Scenes
 		GameObject specific = Object("specificMissionsButton", screen.gameObject);
 		Child<UILabel>(specific, "specificMissionsLabel");
 		UIScrollView list = Child<UIScrollView>(screen.gameObject, "AirplaneList");
+		list.gameObject.AddComponent<CenterScrollView>();
 		list.horizontalScrollBar = Child<UIScrollBar>(screen.gameObject, "AirplaneListScrollBar");
 		AirplaneDownloadStatus status = DownloadStatus(screen.gameObject);
 		GameObject info = Object("infoWindow", screen.gameObject);
