@@ -17,7 +17,7 @@ public class Offers
 		public int OriginalPrice { get; private set; }
 
 		/// The part of the original price taken off: 0.25 for a quarter.
-		public float SoftCurrencyDiscount { get { return 1.0f - (float)Item.StoreItem.SoftCurrencyCost / OriginalPrice; } }
+		public float SoftCurrencyDiscount { get { return (float)(OriginalPrice - Item.StoreItem.SoftCurrencyCost) / OriginalPrice; } }
 
 		public static implicit operator bool(Offer offer)
 		{

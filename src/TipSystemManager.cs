@@ -51,8 +51,9 @@ public static class TipSystemManager
 			}
 			else
 			{
+				bool shown = Shown;
 				Hide();
-				if (Shown)
+				if (shown)
 				{
 					TipDone();
 				}

@@ -45,14 +45,14 @@ public class AirplaneSelectTests : GameTest
 	[Fact]
 	public void TheListHasTheLevelsAirplanesEquippedFirstWithOwnedMarksAndOffers()
 	{
-		RemoteConfig("{\"Offers\":{\"Items\":[{\"ItemId\":\"airplane.glider\",\"OriginalPrice\":2000}]}}");
+		RemoteConfig("{\"Offers\":{\"Items\":[{\"ItemId\":\"airplane.glider\",\"OriginalPrice\":1875}]}}");
 		App.User.Inventory.Add(Cub);
 		App.User.SelectedAirplane = Cub;
 		Open(Level(0, 0));
 		Assert.Equal(new[] { "Cub", "Glider", "Jet", "Seaplane", "Starter" }, Object.FindObjectsOfType<AirplaneButton>().Select(b => b.name));
 		Assert.NotNull(GameObject.Find("Starter/ownedGroup"));
 		Assert.Null(GameObject.Find("Glider/ownedGroup"));
-		Assert.Equal("25%", Text("Glider/offerLabel"));
+		Assert.Equal("20%", Text("Glider/offerLabel"));
 		Assert.Null(GameObject.Find("Jet/offer"));
 		Open(Level(1, 0));
 		Assert.Equal(new[] { "Seaplane" }, Object.FindObjectsOfType<AirplaneButton>().Select(b => b.name));

@@ -15,7 +15,7 @@ public class MenuTests : GameTest
 
 	static RegionData Region(int i) { return App.User.Regions[i]; }
 
-	/// Wins the first missions of region 0 with three stars; all of them unlock region 1.
+	/// Wins the first missions of region 0 with three stars; two of them (6 stars) unlock region 1.
 	static void Win(int missing = 0)
 	{
 		for (int i = 0; i < Region(0).Levels.Count - missing; i++) Region(0)[i].Win(true, true, true);
@@ -74,13 +74,14 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void TheCarouselUnlocksARegionByItsRequiredLevelSavesItAndShowsItOnce()
+	public void TheCarouselUnlocksARegionByItsStarsSavesItAndShowsItOnce()
 	{
-		Win(1);
+		Win(4);
+		Region(0)[1].Win(true, true, false);
 		Enter(Region(0));
 		Assert.Equal(2, Object.FindObjectsOfType<MissionButtonsListItem>().Length);
 		Assert.False(Region(1).IsUnlocked);
-		Win();
+		Win(3);
 		Enter(Region(0));
 		Assert.True(Region(1).IsUnlocked);
 		Assert.Equal("Region0", Find<MissionSelectController>().GetComponentInChildren<UICenterOnChild>().centeredObject.name);

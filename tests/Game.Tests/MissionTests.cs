@@ -54,6 +54,7 @@ public class MissionTests : GameTest
 		Engine.Run(3);
 		Assert.Equal("Take off and fly through the waypoint ahead", Label("currentObjective"));
 		Assert.Contains("Push the throttle up to take off", Host.Screen());
+		Host.Call("HudScreen.SetThrottle", new[] { "1" });
 		int coins = App.User.SoftCurrency, xp = App.User.XP;
 		FlyTo("Objective2");
 		FlyTo("Objective1");
@@ -79,14 +80,17 @@ public class MissionTests : GameTest
 		Engine.Reset();
 		Host.Start();
 		Assert.True(App.User.Regions[0][0].IsCompleted && App.User.Regions[0][0].Star3IsCompleted);
+		Play(0);
+		Assert.DoesNotContain("Hold the device level", Host.Screen());
+		Assert.True(Shown<HudScreen>() && Plane.SteerEnabled);
 	}
 
 	[Fact]
 	public void LandingAtTheNeighbourAirportUnlocksTheNextRegionAndContinueShowsIt()
 	{
-		LevelData required = App.User.Regions[1].LevelRequiredToUnlock;
-		foreach (LevelData level in App.User.Regions[0].Levels.Where(l => l != required)) level.Win(true, false, false);
-		Play(required.Number);
+		App.User.Regions[0][0].Win(true, true, true);
+		App.User.Regions[0][1].Win(true, true, false);
+		Play(2);
 		FlyTo("Objective1");
 		LandAt(new Vector3(0, 0, -500));
 		Assert.False(Shown<MissionCompleteScreen>());

@@ -58,8 +58,7 @@ public class PurchaseTests : GameTest
 	public void EveryRealMoneyButtonIsCancelledAndChangesNothing()
 	{
 		PlayerPrefs.SetInt("Bundles.Ready.airplane.jet", 1);
-		Set(App.User.Regions[0][0], "_missionAirplanes", new[] { Airplane("Jet") });
-		AirplaneSelectTests.Open(App.User.Regions[0][0]);
+		AirplaneSelectTests.Open(App.User.Regions[0][3]);
 		Host.Tap("Jet");
 		Host.Tap("BuyButton");
 		Assert.NotNull(GameObject.Find("BuyButton"));
