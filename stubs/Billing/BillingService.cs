@@ -11,7 +11,6 @@ namespace Billing
 	{
 		Purchased,
 		Cancelled,
-		Failed,
 	}
 
 	public class SkuDetails

@@ -1,4 +1,4 @@
-// Stand-in for the NGUI library: the controls UIButton, UIToggle, UIProgressBar, UISlider, UIScrollBar, UIKeyBinding and UIEventListener. Written for this project from how the game's scripts call it.
+// Stand-in for the NGUI library: the controls UIButton, UIToggle, UIProgressBar, UIScrollBar, UIKeyBinding and UIEventListener. Written for this project from how the game's scripts call it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -111,20 +111,6 @@ public class UIProgressBar : MonoBehaviour
 }
 
 public class UIScrollBar : UIProgressBar { }
-
-// A slider takes presses and drags on itself as on its thumb.
-public class UISlider : UIProgressBar
-{
-	void OnPress(bool isPressed)
-	{
-		OnPressForeground(gameObject, isPressed);
-	}
-
-	void OnDrag(Vector2 delta)
-	{
-		OnDragForeground(gameObject, delta);
-	}
-}
 
 // A key press acts as a tap on this object.
 public class UIKeyBinding : MonoBehaviour

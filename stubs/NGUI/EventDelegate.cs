@@ -43,13 +43,6 @@ public class EventDelegate
 		return added;
 	}
 
-	public static void Set(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return;
-		list.Clear();
-		Add(list, callback);
-	}
-
 	public static bool Remove(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return false;

@@ -3,11 +3,6 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	public static GameObject AddChild(GameObject parent)
-	{
-		return Attach(parent, new GameObject());
-	}
-
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		return Attach(parent, (GameObject)Object.Instantiate(prefab));

@@ -4,15 +4,12 @@ using UnityEngine;
 
 // An enabled tween plays: each frame its factor moves by the frame's time over duration (after
 // delay), towards 1 when playing forward and 0 when playing in reverse, and the value for that
-// factor is applied. A Once tween that reaches its end disables itself and runs onFinished.
+// factor is applied. A tween that reaches its end disables itself and runs onFinished.
 [StandInAutoFill]
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
-
 	public static UITweener current;
 
-	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
@@ -22,12 +19,6 @@ public abstract class UITweener : MonoBehaviour
 	private float mDirection = 1f;
 	private bool mStarted;
 	private float mDelayLeft;
-
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
 
 	public void PlayForward()
 	{
@@ -56,16 +47,6 @@ public abstract class UITweener : MonoBehaviour
 		OnUpdate(mFactor, false);
 	}
 
-	public void AddOnFinished(EventDelegate.Callback callback)
-	{
-		EventDelegate.Add(onFinished, callback);
-	}
-
-	public void SetOnFinished(EventDelegate.Callback callback)
-	{
-		EventDelegate.Set(onFinished, callback);
-	}
-
 	protected void Update()
 	{
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
@@ -83,26 +64,7 @@ public abstract class UITweener : MonoBehaviour
 
 		mFactor += (duration > 0f ? delta / duration : 1f) * mDirection;
 
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-			else if (mFactor < 0f) mFactor += Mathf.Ceil(-mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mDirection = -mDirection;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor - Mathf.Floor(-mFactor);
-				mDirection = -mDirection;
-			}
-		}
-
-		bool finished = style == Style.Once && (mDirection > 0f ? mFactor >= 1f : mFactor <= 0f);
+		bool finished = mDirection > 0f ? mFactor >= 1f : mFactor <= 0f;
 		mFactor = Mathf.Clamp01(mFactor);
 		OnUpdate(mFactor, finished);
 		if (!finished) return;

@@ -22,14 +22,6 @@ public class UIRoot : MonoBehaviour
 		}
 	}
 
-	public static void Broadcast(string funcName, object param)
-	{
-		foreach (UIRoot root in list.ToArray())
-		{
-			if (root != null) root.BroadcastMessage(funcName, param, SendMessageOptions.DontRequireReceiver);
-		}
-	}
-
 	void OnEnable()
 	{
 		if (!list.Contains(this)) list.Add(this);

@@ -64,7 +64,7 @@ public class UIWidget : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+	public enum Overflow { ShrinkContent, ResizeFreely, ResizeHeight }
 
 	// A plain text measure: every visible character is this wide and every line this tall.
 	private const float CharWidth = 10f;

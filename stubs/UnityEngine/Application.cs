@@ -34,18 +34,11 @@ namespace UnityEngine
 
 		public static string persistentDataPath { get { return Directory.CreateDirectory(dataFolder).FullName; } }
 		public static string temporaryCachePath { get { return Directory.CreateDirectory(Path.Combine(dataFolder, "cache")).FullName; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get; set; } = "1.0";
-		public static string bundleIdentifier { get; set; } = "com.example.flight";
 		public static string loadedLevelName { get; internal set; }
 
 		/// What OpenURL was asked to open, in order.
@@ -99,7 +92,6 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int value) { Values[key] = (long)value; }
 		public static void SetFloat(string key, float value) { Values[key] = (double)value; }
 		public static void SetString(string key, string value) { Values[key] = value; }
@@ -128,13 +120,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Debug
 	{
 		/// Every line logged, for the host and the tests to read.
 		public static event Action<string, LogType> Logged;
-		public static bool isDebugBuild { get { return true; } }
 
 		static void Write(object message, LogType type)
 		{
@@ -144,14 +135,8 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(message, LogType.Log); }
-		public static void Log(object message, Object context) { Write(message, LogType.Log); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning); }
-		public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
 		public static void LogError(object message) { Write(message, LogType.Error); }
-		public static void LogError(object message, Object context) { Write(message, LogType.Error); }
-		public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Warning); }
 
 		public static void LogException(Exception exception)
 		{
@@ -159,11 +144,6 @@ namespace UnityEngine
 			Write(exception, LogType.Exception);
 		}
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 }

@@ -44,7 +44,6 @@ namespace UnityEngine
 
 	public interface ISerializationCallbackReceiver
 	{
-		void OnBeforeSerialize();
 		void OnAfterDeserialize();
 	}
 

@@ -124,7 +124,6 @@ namespace UnityEngine
 		Vector3 _center;
 		float _radius = 0.5f;
 
-		public Vector3 center { get { return _center; } set { _center = value; } }
 		public float radius { get { return _radius; } set { _radius = value; } }
 
 		internal override WorldShape Shape()
@@ -182,10 +181,6 @@ namespace UnityEngine
 	/// Base of the 2D colliders; the UI scripts only read bounds and switch them on and off.
 	public class Collider2D : Behaviour
 	{
-		bool _isTrigger;
-
-		public bool isTrigger { get { return _isTrigger; } set { _isTrigger = value; } }
-
 		/// World-space box around the collider (flat in z).
 		public Bounds bounds { get { return Bounds2D(); } }
 
@@ -198,10 +193,6 @@ namespace UnityEngine
 		Vector2 _size = Vector2.one;
 
 		public Vector2 size { get { return _size; } set { _size = value; } }
-		public Vector2 offset { get { return _offset; } set { _offset = value; } }
-
-		/// Unity 4's name for offset.
-		public Vector2 center { get { return _offset; } set { _offset = value; } }
 
 		internal override Bounds Bounds2D()
 		{

@@ -36,24 +36,15 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { _gameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { _gameObject.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, parameter, options); }
 
 		// Unity 4 shortcuts.
 		public Camera camera { get { return GetComponent<Camera>(); } }
@@ -62,8 +53,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 
 	public class Behaviour : Component
@@ -90,25 +79,12 @@ namespace UnityEngine
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();
 
-		public bool useGUILayout { get; set; }
-
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			var c = new Coroutine(this, routine);
 			coroutines.Add(c);
 			c.Step();
 			return c;
-		}
-
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, null)); }
-
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) c.Stop();
 		}
 
 		public void StopAllCoroutines()
@@ -119,10 +95,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
 
 		public void CancelInvoke() { invokes.Clear(); }
-
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.Key == methodName); }
-
-		public bool IsInvoking(string methodName) { return invokes.Exists(i => i.Key == methodName); }
 
 		internal void RunInvokes()
 		{
@@ -145,10 +117,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	/// A running coroutine: it steps its enumerator and waits on what it yields.
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -170,17 +138,13 @@ namespace UnityEngine
 			owner.coroutines.Remove(this);
 		}
 
-		/// True when what it waits on is over for the given phase of the frame.
-		internal bool Ready(Engine.Phase phase)
+		/// True when what it waits on is over.
+		internal bool Ready()
 		{
-			if (_wait == null) return phase == Engine.Phase.Update;
-			if (_wait is WaitForSeconds) return phase == Engine.Phase.Update && Time.time >= _resumeAt;
-			if (_wait is WaitForEndOfFrame) return phase == Engine.Phase.EndOfFrame;
-			if (_wait is WaitForFixedUpdate) return phase == Engine.Phase.Fixed;
-			if (_wait is Coroutine c) return phase == Engine.Phase.Update && c.done;
-			if (_wait is WWW www) return phase == Engine.Phase.Update && www.WaitDone();
-			if (_wait is AsyncOperation op) return phase == Engine.Phase.Update && op.isDone;
-			return phase == Engine.Phase.Update;
+			if (_wait is WaitForSeconds) return Time.time >= _resumeAt;
+			if (_wait is Coroutine c) return c.done;
+			if (_wait is WWW www) return www.WaitDone();
+			return true;
 		}
 
 		internal void Step()
@@ -205,11 +169,5 @@ namespace UnityEngine
 			if (_wait is WaitForSeconds w) _resumeAt = Time.time + w.seconds;
 			if (_wait is IEnumerator nested) _wait = owner.StartCoroutine(nested);
 		}
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1 : 0; } }
 	}
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		public enum Phase { Update, Fixed, EndOfFrame }
-
 		static readonly List<GameObject> _live = new List<GameObject>();
 		static readonly List<Object> _destroyQueue = new List<Object>();
 		static readonly List<KeyValuePair<Object, float>> _destroyLater = new List<KeyValuePair<Object, float>>();
@@ -32,8 +30,6 @@ namespace UnityEngine
 		internal static bool BuildingAsset { get; private set; }
 
 		public static void RegisterScene(string name, Action build) { _scenes[name] = build; }
-
-		public static bool HasScene(string name) { return _scenes.ContainsKey(name); }
 
 		/// Builds a prefab: a GameObject that is no part of any scene and runs no script until instantiated.
 		public static GameObject Prefab(string name, Action<GameObject> build)
@@ -128,15 +124,13 @@ namespace UnityEngine
 				Time.inFixedStep = true;
 				ForEachScript(b => Send(b, "FixedUpdate"));
 				Physics.Simulate(Time.fixedDeltaTime);
-				RunCoroutines(Phase.Fixed);
 				Time.inFixedStep = false;
 			}
 			ForEachScript(b => Send(b, "Update"));
 			ForEachScript(b => b.RunInvokes());
-			RunCoroutines(Phase.Update);
+			RunCoroutines();
 			ForEachScript(b => Send(b, "LateUpdate"));
 			ForEachScript(b => Send(b, "OnGUI"));
-			RunCoroutines(Phase.EndOfFrame);
 			EndFrame();
 		}
 
@@ -188,7 +182,7 @@ namespace UnityEngine
 				if (!b.destroyed && b.started && b.isActiveAndEnabled) action(b);
 		}
 
-		static void RunCoroutines(Phase phase)
+		static void RunCoroutines()
 		{
 			foreach (GameObject go in _live.ToList())
 			{
@@ -196,7 +190,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToList())
 					if (c is MonoBehaviour b && !b.destroyed)
 						foreach (Coroutine co in b.coroutines.ToList())
-							if (!co.done && co.Ready(phase)) co.Step();
+							if (!co.done && co.Ready()) co.Step();
 			}
 		}
 
@@ -355,12 +349,6 @@ namespace UnityEngine
 		public static void SendAll(string method, object value = null)
 		{
 			foreach (MonoBehaviour b in Scripts().ToList()) SendArgument(b, method, value);
-		}
-
-		internal static object Call(object target, string method, object[] args)
-		{
-			MethodInfo m = Find(target.GetType(), method, args == null ? 0 : args.Length);
-			return m == null ? null : Invoke(target, m, args);
 		}
 
 		static object Invoke(object target, MethodInfo m, object[] args)

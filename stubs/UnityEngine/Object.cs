@@ -23,8 +23,6 @@ namespace UnityEngine
 			set { _name = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID() { return _id; }
 
 		public override string ToString() { return (name ?? "") + " (" + GetType().FullName + ")"; }
@@ -54,8 +52,6 @@ namespace UnityEngine
 			else if (!obj.destroyQueued) { obj.destroyQueued = true; Engine.QueueDestroy(obj); }
 		}
 
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -68,13 +64,7 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T)).Cast<T>().ToArray(); }
 
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type).ToArray(); }
-
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
-
-		public static Object Instantiate(Object original) { return Clone(original, null); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
@@ -111,8 +101,6 @@ namespace UnityEngine
 			});
 			return original is GameObject ? clone : (Object)map[original];
 		}
-
-		internal static readonly HashSet<string> EngineFields = new HashSet<string>();
 
 		internal static IEnumerable<FieldInfo> InstanceFields(Type type)
 		{
@@ -177,9 +165,6 @@ namespace UnityEngine
 			return value;
 		}
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
 	public class ScriptableObject : Object
 	{

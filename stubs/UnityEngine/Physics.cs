@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		const float DefaultGroundFriction = 0.05f;
 
@@ -48,21 +47,9 @@ namespace UnityEngine
 
 		// ---- Raycasts ----
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Cast(origin, direction, maxDistance, layerMask, out hit);
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Cast(origin, direction, maxDistance, layerMask, out hitInfo);
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Cast(ray.origin, ray.direction, maxDistance, layerMask, out hit);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -257,22 +244,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 point { get { return _point; } set { _point = value; } }
-		public Vector3 normal { get { return _normal; } set { _normal = value; } }
-		public float distance { get { return _distance; } set { _distance = value; } }
 		public Collider collider { get { return _collider; } }
-
-		public Rigidbody rigidbody { get { return _collider != null ? _collider.attachedRigidbody : null; } }
-
-		/// The rigidbody's transform if the collider has one, else the collider's.
-		public Transform transform
-		{
-			get
-			{
-				if (_collider == null) return null;
-				Rigidbody rb = _collider.attachedRigidbody;
-				return rb != null ? rb.transform : _collider.transform;
-			}
-		}
 	}
 
 	/// A set of layers as bits. Layer names: Unity's built-in ones plus "Terrain" on 9 (8 is left free: the
@@ -281,8 +253,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly string[] _names = NewNames();
-
-		int m_Mask;
 
 		static string[] NewNames()
 		{
@@ -296,19 +266,11 @@ namespace UnityEngine
 			return names;
 		}
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
 		public static int NameToLayer(string layerName)
 		{
 			if (layerName == null) return -1;
 			return Array.IndexOf(_names, layerName);
 		}
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? _names[layer] ?? "" : ""; }
 
 		public static int GetMask(params string[] layerNames)
 		{
@@ -320,13 +282,6 @@ namespace UnityEngine
 				if (layer >= 0) mask |= 1 << layer;
 			}
 			return mask;
-		}
-
-		/// Host setting: names a layer (null frees it).
-		public static void SetLayerName(int layer, string layerName)
-		{
-			if (layer < 0 || layer >= 32) throw new ArgumentOutOfRangeException(nameof(layer));
-			_names[layer] = layerName;
 		}
 	}
 

@@ -12,8 +12,6 @@ namespace UnityEngine
 		public interface ILocalUser
 		{
 			bool authenticated { get; }
-			string userName { get; }
-			void Authenticate(Action<bool> callback);
 		}
 	}
 
@@ -22,8 +20,6 @@ namespace UnityEngine
 		class LocalUser : SocialPlatforms.ILocalUser
 		{
 			public bool authenticated { get { return false; } }
-			public string userName { get { return ""; } }
-			public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }
 		}
 
 		public static readonly SocialPlatforms.ILocalUser localUser = new LocalUser();
@@ -61,8 +57,6 @@ namespace UnityEngine
 			throw new Exception("AndroidJavaObject." + methodName + ": no Java VM off an Android device");
 		}
 
-		public void Call(string methodName, params object[] args) { Call<object>(methodName, args); }
-
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
 			if (_className == "java.util.Locale" && methodName == "getDefault" && typeof(T) == typeof(AndroidJavaObject))
@@ -94,18 +88,8 @@ namespace UnityEngine
 		public static IntPtr GetMethodID(IntPtr javaClass, string methodName, string signature) { throw new Exception("AndroidJNI: no Java VM off an Android device"); }
 	}
 
-	public static class Handheld
-	{
-		public static void Vibrate() { }
-	}
-
 	namespace Assertions
 	{
-		public static class Assert
-		{
-			public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed: " + message); }
-			public static void IsFalse(bool condition, string message = null) { IsTrue(!condition, message); }
-			public static void IsNotNull(object value, string message = null) { IsTrue(value != null && !(value is Object o && o == null), message); }
-		}
+		public static class Assert { }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: cameras, renderers, materials, textures, lights, particles, animation and
+// Stand-in for the Unity engine: cameras, renderers, materials, textures, particles, animation and
 // audio components, quality and device settings, GUI and Gizmos. Nothing is drawn or played: each keeps the
 // state the scripts set and read. Written for this project from how the game's scripts call it.
 using System;
@@ -24,11 +24,8 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5;
-		public int cullingMask { get; set; } = -1;
-		public float depth { get; set; }
 		public float[] layerCullDistances { get; set; } = new float[32];
 		public bool layerCullSpherical { get; set; }
-		public Color backgroundColor { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public float aspect { get { return pixelWidth / (float)pixelHeight; } set { } }
 		public int pixelWidth { get { return Screen.width; } }
@@ -44,63 +41,24 @@ namespace UnityEngine
 			float y = local.y / halfHeight;
 			return new Vector3((x + 1) * 0.5f * pixelWidth, (y + 1) * 0.5f * pixelHeight, local.z);
 		}
-
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 s = WorldToScreenPoint(position);
-			return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			float x = (position.x / pixelWidth * 2 - 1) * halfHeight * aspect;
-			float y = (position.y / pixelHeight * 2 - 1) * halfHeight;
-			return new Ray(transform.position, transform.TransformDirection(new Vector3(x, y, 1)));
-		}
 	}
 
 	public class Renderer : Component
 	{
 		Material _material;
-		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
 		public Material material
 		{
 			get { return _material ?? (_material = new Material((Shader)null)); }
 			set { _material = value; }
 		}
-
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
-		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
-
-	public class MeshFilter : Component
-	{
-		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get; set; }
-	}
-
-	public class Mesh : Object
-	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Bounds bounds { get; set; }
-	}
 
 	public class Shader : Object
 	{
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
-		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 	}
 
 	public class Material : Object
@@ -108,33 +66,20 @@ namespace UnityEngine
 		readonly Dictionary<string, object> _properties = new Dictionary<string, object> { { "_Color", Color.white } };
 
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; _properties = new Dictionary<string, object>(source._properties); }
 
 		public Shader shader { get; set; }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public int renderQueue { get; set; }
 
 		public bool HasProperty(string name) { return _properties.ContainsKey(name); }
 		public Color GetColor(string name) { object v; return _properties.TryGetValue(name, out v) && v is Color c ? c : Color.white; }
 		public void SetColor(string name, Color value) { _properties[name] = value; }
-		public float GetFloat(string name) { object v; return _properties.TryGetValue(name, out v) && v is float f ? f : 0; }
-		public void SetFloat(string name, float value) { _properties[name] = value; }
-		public Texture GetTexture(string name) { object v; return _properties.TryGetValue(name, out v) ? v as Texture : null; }
-		public void SetTexture(string name, Texture value) { _properties[name] = value; }
 	}
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
-
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	/// Keeps the bytes it was given: LoadImage reads a PNG's size from its header, EncodeToPNG gives them back.
 	public class Texture2D : Texture
@@ -142,7 +87,6 @@ namespace UnityEngine
 		byte[] _png;
 
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
 		public bool LoadImage(byte[] data)
 		{
@@ -154,49 +98,17 @@ namespace UnityEngine
 		}
 
 		public byte[] EncodeToPNG() { return _png; }
-		public void Apply() { }
-		public void Compress(bool highQuality) { }
-	}
-
-	public class RenderTexture : Texture { }
-
-	public class Sprite : Object { }
-
-	public enum LightType { Spot, Directional, Point }
-
-	public class Light : Behaviour
-	{
-		public LightType type { get; set; } = LightType.Directional;
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1;
-		public float range { get; set; } = 10;
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public bool isStopped { get { return !isPlaying; } }
-		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public float emissionRate { get; set; } = 10;
 		public bool enableEmission { get; set; } = true;
-		public float startSpeed { get; set; } = 5;
-		public float startSize { get; set; } = 1;
-		public float startLifetime { get; set; } = 5;
-		public Color startColor { get; set; } = Color.white;
-		public float duration { get; set; } = 5;
-		public int particleCount { get { return isPlaying ? 1 : 0; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { isPlaying = true; if (withChildren) foreach (var p in Children()) p.isPlaying = true; }
-		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { isPlaying = false; if (withChildren) foreach (var p in Children()) p.isPlaying = false; }
-		public void Pause() { isPlaying = false; }
-		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
-		public bool IsAlive() { return isPlaying; }
-		public bool IsAlive(bool withChildren) { return isPlaying; }
 
 		IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
 	}
@@ -214,7 +126,6 @@ namespace UnityEngine
 		public float time;
 		public float speed = 1;
 		public bool enabled;
-		public float weight = 1;
 		public WrapMode wrapMode;
 		public float length { get { return clip != null ? clip.length : 0; } }
 		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
@@ -229,7 +140,6 @@ namespace UnityEngine
 		float _advancedAt;
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 
 		public AnimationState this[string name] { get { Advance(); return State(name); } }
@@ -256,8 +166,6 @@ namespace UnityEngine
 
 		public bool IsPlaying(string name) { return isPlaying && _playing.name == name; }
 
-		public bool Play() { return clip != null && Play(clip.name); }
-
 		public bool Play(string name)
 		{
 			Advance();
@@ -268,10 +176,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Play(PlayMode mode) { return Play(); }
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-
 		public void Stop()
 		{
 			if (_playing == null) return;
@@ -281,7 +185,6 @@ namespace UnityEngine
 		}
 
 		public void Stop(string name) { if (_playing != null && _playing.name == name) Stop(); }
-		public void Sample() { }
 		public IEnumerator GetEnumerator() { return _states.Values.ToList().GetEnumerator(); }
 
 		void Advance()
@@ -296,8 +199,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
@@ -311,11 +212,6 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public float volume { get; set; } = 1;
-		public float pitch { get; set; } = 1;
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public float time { get; set; }
 		public bool ignoreListenerPause { get; set; }
 		public bool isPlaying { get { return _playing && (loop || Time.time < _endsAt) && !(AudioListener.pause && !ignoreListenerPause); } }
 
@@ -325,14 +221,9 @@ namespace UnityEngine
 			_endsAt = Time.time + (clip != null ? clip.length : 0);
 		}
 
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { _playing = false; }
-		public void Pause() { _playing = false; }
-		public void UnPause() { _playing = true; }
 		public void PlayOneShot(AudioClip c) { }
 		public void PlayOneShot(AudioClip c, float volumeScale) { }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
 	}
 
 	public class AudioListener : Behaviour
@@ -347,31 +238,19 @@ namespace UnityEngine
 		static int _level = 3;
 
 		public static int GetQualityLevel() { return _level; }
-		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { _level = Mathf.Clamp(index, 0, names.Length - 1); }
-		public static int antiAliasing { get; set; }
-		public static float shadowDistance { get; set; } = 50;
-		public static int vSyncCount { get; set; }
 	}
 
 	public static class RenderSettings
 	{
 		public static bool fog { get; set; }
-		public static Color fogColor { get; set; }
-		public static float fogDensity { get; set; }
-		public static Color ambientLight { get; set; }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get; set; } = "Stand-in Device";
-		public static string deviceUniqueIdentifier { get; set; } = "00000000-0000-0000-0000-000000000000";
-		public static string deviceName { get; set; } = "stand-in";
 		public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
 		public static string graphicsDeviceName { get; set; } = "Stand-in GPU";
-		public static int systemMemorySize { get; set; } = 4096;
-		public static int graphicsMemorySize { get; set; } = 1024;
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public class GUISkin : Object
@@ -384,12 +263,7 @@ namespace UnityEngine
 	/// Immediate-mode GUI: records nothing, draws nothing, returns what it was given.
 	public static class GUI
 	{
-		public static GUISkin skin { get; set; }
-		public static Color color { get; set; } = Color.white;
-		public static string TextArea(Rect position, string text) { return text; }
 		public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 	}
 
 	public static class Gizmos
@@ -397,7 +271,5 @@ namespace UnityEngine
 		public static Color color { get; set; }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 }

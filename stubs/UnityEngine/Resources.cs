@@ -45,8 +45,6 @@ namespace UnityEngine
 
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
 		public static Object[] LoadAll(string path, Type type)
 		{
 			string prefix = path.Trim('/');
@@ -67,10 +65,6 @@ namespace UnityEngine
 		}
 
 		internal static void Clear() { _loaded.Clear(); }
-
-		public static void UnloadAsset(Object asset) { }
-
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
 		static Object LoadFile(string path)
 		{
@@ -167,6 +161,5 @@ namespace UnityEngine
 		readonly string _text;
 		public TextAsset(string text) { _text = text; }
 		public string text { get { return _text; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(_text); } }
 	}
 }

@@ -25,10 +25,6 @@ namespace UnityEngine
 		Vector3 _force, _acceleration, _impulse, _velocityChange;
 		Vector3 _torque, _angularAcceleration, _angularImpulse, _angularVelocityChange;
 
-		bool _hasMovePosition, _hasMoveRotation;
-		Vector3 _movePosition;
-		Quaternion _moveRotation;
-
 		public float mass { get { return _mass; } set { _mass = Math.Max(1e-7f, value); } }
 		public float drag { get { return _drag; } set { _drag = Math.Max(0f, value); } }
 		public float angularDrag { get { return _angularDrag; } set { _angularDrag = Math.Max(0f, value); } }
@@ -62,12 +58,7 @@ namespace UnityEngine
 			set { _inertiaTensor = value; _customInertia = true; }
 		}
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-		public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -80,13 +71,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddRelativeForce(Vector3 force) { AddRelativeForce(force, ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
-
-		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z), ForceMode.Force); }
-		public void AddTorque(float x, float y, float z, ForceMode mode) { AddTorque(new Vector3(x, y, z), mode); }
-
 		public void AddTorque(Vector3 torque, ForceMode mode)
 		{
 			switch (mode)
@@ -98,34 +82,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddRelativeTorque(Vector3 torque) { AddRelativeTorque(torque, ForceMode.Force); }
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
-
-		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
-
 		/// The force at its point: the same push on the centre of mass plus the turn about it.
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
 			AddForce(force, mode);
 			AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
 		}
-
-		/// Velocity of a world point moving with the body.
-		public Vector3 GetPointVelocity(Vector3 worldPoint)
-		{
-			return _velocity + Vector3.Cross(_angularVelocity, worldPoint - worldCenterOfMass);
-		}
-
-		public Vector3 GetRelativePointVelocity(Vector3 relativePoint)
-		{
-			return GetPointVelocity(transform.TransformPoint(relativePoint));
-		}
-
-		/// Moves the body there at the next fixed step.
-		public void MovePosition(Vector3 position) { _movePosition = position; _hasMovePosition = true; }
-
-		/// Turns the body so at the next fixed step.
-		public void MoveRotation(Quaternion rot) { _moveRotation = rot; _hasMoveRotation = true; }
 
 		Vector3 ClampSpin(Vector3 w)
 		{
@@ -218,7 +180,6 @@ namespace UnityEngine
 			if (_isKinematic)
 			{
 				ClearAccumulators();
-				ApplyMoves();
 				return;
 			}
 			Quaternion rot = transform.rotation;
@@ -238,11 +199,6 @@ namespace UnityEngine
 			if (!IsFinite(_velocity)) _velocity = Vector3.zero;
 			if (!IsFinite(_angularVelocity)) _angularVelocity = Vector3.zero;
 
-			if (ApplyMoves())
-			{
-				rot = transform.rotation;
-			}
-
 			// Move the centre of mass and turn about it.
 			Vector3 worldCom = transform.position + rot * com;
 			worldCom += _velocity * dt;
@@ -250,15 +206,6 @@ namespace UnityEngine
 			if (angle > 0) rot = Normalize(Quaternion.AngleAxis(angle * Mathf.Rad2Deg, _angularVelocity) * rot);
 			transform.rotation = rot;
 			transform.position = worldCom - rot * com;
-		}
-
-		bool ApplyMoves()
-		{
-			bool moved = _hasMovePosition || _hasMoveRotation;
-			if (_hasMoveRotation) transform.rotation = _moveRotation;
-			if (_hasMovePosition) transform.position = _movePosition;
-			_hasMovePosition = _hasMoveRotation = false;
-			return moved;
 		}
 
 		/// Keeps the body out of the ground plane: lifts it out, then takes away the velocity into the ground

@@ -17,9 +17,7 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : _deltaTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float timeSinceLevelLoad { get { return time - levelStart; } }
 
 		internal static void BeginFrame(float dt)
@@ -48,7 +46,6 @@ namespace UnityEngine
 
 		/// Set by the host: what the keyboard axes or the device tilt would give.
 		public static void SetAxis(string axisName, float value) { _axes[axisName] = value; }
-		public static void SetKey(KeyCode key, bool down) { if (down) _keys.Add(key); else _keys.Remove(key); }
 
 		public static float GetAxis(string axisName)
 		{
@@ -56,17 +53,10 @@ namespace UnityEngine
 			return _axes.TryGetValue(axisName, out v) ? v : 0;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-		public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 		public static Vector3 mousePosition { get; set; }
 		public static Vector3 acceleration { get; set; } = new Vector3(0, 0, -1);
-		public static int touchCount { get { return 0; } }
-		public static bool multiTouchEnabled { get; set; }
 
 		public static void ResetInputAxes()
 		{
@@ -85,12 +75,5 @@ namespace UnityEngine
 		public static bool autorotateToPortraitUpsideDown { get; set; }
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static int sleepTimeout { get; set; }
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 }

@@ -25,10 +25,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -85,21 +81,10 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return _request.IsCompleted; } }
-		public float progress { get { return isDone ? 1 : 0; } }
 		public string error { get { return isDone ? _error : null; } }
 		public byte[] bytes { get { return isDone ? _bytes : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return isDone ? _headers : new Dictionary<string, string>(); } }
-
-		public Texture2D texture
-		{
-			get
-			{
-				var t = new Texture2D(2, 2);
-				t.LoadImage(bytes);
-				return t;
-			}
-		}
 
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 
@@ -111,9 +96,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
-
 		public void Dispose() { }
 	}
 
@@ -122,12 +104,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		public Dictionary<string, string> headers
-		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-		}
 
 		public byte[] data
 		{
