@@ -68,28 +68,24 @@ public static class Host
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 	/// A touch on the active object of that name: NGUI sends it OnClick.
-	public static void Tap(string name)
-	{
-		GameObject go = Engine.LiveObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
-		if (go == null)
-		{
-			Console.WriteLine("nothing to tap: " + name);
-			return;
-		}
-		UICamera.Click(go);
-		Engine.Step(Engine.FrameTime);
-	}
+	public static void Tap(string name) { Touch("tap", name, UICamera.Click); }
 
 	/// A drag over the active object of that name: NGUI sends it OnDrag with the move.
 	public static void Drag(string name, Vector2 delta)
 	{
+		Touch("drag", name, go => go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver));
+	}
+
+	/// Sends the touch to the active object of that name, then runs a frame.
+	static void Touch(string verb, string name, Action<GameObject> send)
+	{
 		GameObject go = Engine.LiveObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
 		if (go == null)
 		{
-			Console.WriteLine("nothing to drag: " + name);
+			Console.WriteLine("nothing to " + verb + ": " + name);
 			return;
 		}
-		go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+		send(go);
 		Engine.Step(Engine.FrameTime);
 	}
 
