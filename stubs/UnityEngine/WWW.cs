@@ -73,9 +73,9 @@ namespace UnityEngine
 					if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				_error = e.Message;
+				_error = "Cannot connect to destination host";
 			}
 		}
 
