@@ -70,7 +70,7 @@ public class AcrobaticMissionObjective : MissionObjective
         {
             if (_isAngle)
             {
-                float delta = Mathf.Min(_maxDelta, CheckAngle());
+                float delta = Mathf.Min(_maxDelta, Mathf.Abs(CheckAngle()));
 
                 float points = 50 * (_maxDelta - delta);
 

@@ -535,6 +535,7 @@ public class AirplaneSelectUIController : UIScreen
 				// tip.
 				var coinsPopUp = _screenController.GetScreen<CoinsPopUp>();
 				coinsPopUp.Show();
+				coinsPopUp.EventCancelled -= DeclinedCoinsOffer;
 				coinsPopUp.EventCancelled += DeclinedCoinsOffer;
 				RefreshItems();
 				break;

@@ -46,7 +46,7 @@ public class AlphaAnimator : MonoBehaviour
 	{
 		GetRenderers();
 
-		if (!_onEnable.enable)
+		if (!_onEnable.enable && _onLoop.enable)
 		{
 			_currentState = 1;			// if disabled OnEnable state, play on Loop
 		}

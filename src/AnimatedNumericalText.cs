@@ -42,7 +42,7 @@ public class AnimatedNumericalText : MonoBehaviour
 				// _currentValue changes only when a count ends, so a SetValue during a count
 				// starts again from the last settled value.
 				_currentValue = _goalValue;
-				_myLabel.text = string.Format(_stringFormat, _currentValue);
+				_myLabel.text = string.Format(_stringFormat, Mathf.RoundToInt(_currentValue));
 				_animating = false;
 			}
 		}

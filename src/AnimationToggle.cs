@@ -15,6 +15,9 @@ public class AnimationToggle : MonoBehaviour {
 	public void ToggleAnim(){
 		if (_animation) {
 			_animation[_clip.name].speed = _forward ? 1 : -1;
+			if (!_animation.isPlaying) {
+				_animation[_clip.name].normalizedTime = _forward ? 0 : 1;
+			}
 			_animation.Play( _clip.name );
 			_forward = !_forward;
 		}

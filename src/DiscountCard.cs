@@ -53,8 +53,7 @@ public class DiscountCard : MonoBehaviour
 		_discountLabel.text = string.Concat(string.Empty, Discount * 100, "%");
 		
 
-		if (App.User.Inventory.Contains(_airplane.Item))
-			_owned = true;
+		_owned = App.User.Inventory.Contains(_airplane.Item);
 
 		if (_owned)
 		{

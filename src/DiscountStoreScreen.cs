@@ -67,6 +67,13 @@ public class DiscountStoreScreen : UIScreen
     {
         _topBarController.UnregisterBack(BackPressed);
 
+		foreach (DiscountCard item in Items)
+		{
+			item.EventBoughtItem -= Hide;
+			item.EventBoughtItem -= BoughtPack;
+			item.EventBoughtItem -= Exit;
+		}
+
         _topBarController.ShowCoins(true);
     }
 	

@@ -23,7 +23,7 @@ public class DropPowerupLotteryRewardData : LotteryRewardData, ISerializationCal
 	}
 	
 	public override bool IsAvailable(){
-		return App.User.HasUnlockedPowerup (User.Profile.PowerupType.DROP);
+		return !App.User.HasUnlockedPowerup (User.Profile.PowerupType.DROP);
 	}
 
 	public void OnBeforeSerialize() {

@@ -30,20 +30,20 @@ public class Exploder : MonoBehaviour, Framework.GameObjectPool.IPoolable
         _bodiesInitialRotation = new Quaternion[_bodies.Length + 1];
         for (int index = 0; index < _bodies.Length; index++)
         {
+            _bodiesInitialPosition[index] = _bodies[index].transform.localPosition;
+            _bodiesInitialRotation[index] = _bodies[index].transform.localRotation;
             if (_toFollowAirplaneDirection)
             {
                 _bodies[index].velocity = rigidbody.velocity;
                 _bodies[index].transform.parent = null;
             }
-            else if (Random.value > _showChance)
+            if (!_toFollowAirplaneDirection && Random.value > _showChance)
             {
                 _bodies[index].gameObject.SetActive(false);
             }
             else
             {
                 Rigidbody body = _bodies[index];
-                _bodiesInitialPosition[index] = body.transform.localPosition;
-                _bodiesInitialRotation[index] = body.transform.localRotation;
                 Vector3 velocityRandomness;
                 if (_toFollowAirplaneDirection)
                 {

@@ -23,7 +23,7 @@ public class FlaresPowerupLotteryRewardData : LotteryRewardData, ISerializationC
 	}
 	
 	public override bool IsAvailable(){
-		return App.User.HasUnlockedPowerup (User.Profile.PowerupType.FLARES);
+		return !App.User.HasUnlockedPowerup (User.Profile.PowerupType.FLARES);
 	}
 
 	public void OnBeforeSerialize() {

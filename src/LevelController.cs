@@ -726,6 +726,9 @@ public partial class LevelController : MonoBehaviour {
         }
 
         SpawnAirplane(missionSpot.AirplaneSpawnPoint);
+        if (_airplane == null) {
+            yield break;
+        }
 
         // Adapt amphibius plane to starting point
         if (missionSpot.SpotType == MissionSpot.SpotPlaceType.Water && App.User.SelectedAirplane.IsAmphibius) {
@@ -776,6 +779,9 @@ public partial class LevelController : MonoBehaviour {
         _homeScreen.Show();
         _homeScreen.SetLocationDescription((App.User.Regions.SelectedLevel as MissionData).Location);
         SpawnAirplane(_missionController.AirplaneSpawnPoint);
+        if (_airplane == null) {
+            yield break;
+        }
         _missionController.Init(_airplane);
 
         // Adapt water plane to starting point
@@ -1389,7 +1395,7 @@ public partial class LevelController : MonoBehaviour {
     private void OnEnterCheckpoint() {
         _hudScreen.ShowCheckPoint();
 
-        if (_missionController.IsTimedMission) {
+        if (_missionController != null && _missionController.IsTimedMission) {
             _currentMissionSavedRemaningTime = _missionController.RemaningTime;
         } else if (_currentObjective != null && _currentObjective.IsTimedObjective) {
             _currentMissionSavedRemaningTime = _currentObjective.RemaningTime;

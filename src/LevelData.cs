@@ -113,7 +113,7 @@ public class LevelData : ScriptableObject, ISaveable, ISerializationCallbackRece
 			Star1IsCompleted = true;
 		} else if (numberOfStars == 2) {
 			Star1IsCompleted = true;
-			Star3IsCompleted = true;
+			Star2IsCompleted = true;
 		} else if (numberOfStars == 3) {
 			Star1IsCompleted = true;
 			Star2IsCompleted = true;

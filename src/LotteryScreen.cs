@@ -62,7 +62,7 @@ public class LotteryScreen : UIScreen {
 
 	void SetUpRoullete(){
 		var _cellSize = _baseCell.GetComponent<UIWidget> ().localSize;
-		var totalRewards = App.User.LotteryRewardsData.Count;
+		var totalRewards = App.User.LotteryRewardsData.Distinct().Count();
 		_middleCellIndex = (int)Mathf.Ceil (totalRewards / 2.0F) - 1;
 		_middleCellIndex = Mathf.Max (0, _middleCellIndex);
 		var childIndex = 0;
@@ -255,7 +255,9 @@ public class LotteryScreen : UIScreen {
 				RoulleteEnd ();
 			} else {
 				MoveRoullete ();
-				RearrangeCells ();
+				if (_cellList [_cellList.Count - 1].transform.localPosition.y < _listEndingY) {
+					RearrangeCells ();
+				}
 			}
 		}
 	}

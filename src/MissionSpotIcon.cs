@@ -64,7 +64,7 @@ public class MissionSpotIcon : MonoBehaviour
     {
         if (_started)
         {
-            float distanceFactor = (Mathf.Clamp(Vector3.Distance(this.transform.position, _cameraTransform.position), _minDistance, _maxDistance) - _minDistance) / _maxDistance;
+            float distanceFactor = (Mathf.Clamp(Vector3.Distance(this.transform.position, _cameraTransform.position), _minDistance, _maxDistance) - _minDistance) / (_maxDistance - _minDistance);
 
             this.transform.localScale = Vector3.Lerp(_scaleMin, _scaleMax, distanceFactor);
             this.transform.localRotation = Quaternion.Euler(0, _cameraTransform.localRotation.eulerAngles.y, 0);

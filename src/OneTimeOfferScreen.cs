@@ -110,6 +110,11 @@ public class OneTimeOfferScreen : UIScreen
             _percentage.text = ((int)(_discount * 100.0f)).ToString() + "%";
             _originalPrice.text = string.Format("{0:N0}", _selected.StoreItem.SoftCurrencyCost);
 
+            foreach (Transform child in _spawnPoint)
+            {
+                Destroy(child.gameObject);
+            }
+
             GameObject go = Instantiate(plane.AirplaneHangar) as GameObject;
 
             if (go == null)

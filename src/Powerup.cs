@@ -32,6 +32,8 @@ public class Powerup : MonoBehaviour {
 	{
 		if (_state == State.ACTIVE)
 		{
+			// The pause's fade would otherwise hide the effect once it ends.
+			StopAllCoroutines();
 			Activate();
 		}
 	}

@@ -36,6 +36,6 @@ public class RescueArea : MissionArea
             return hit.point;
         }
 
-        return collider.center;
+        return collider.transform.TransformPoint(collider.center);
     }
 }

@@ -82,7 +82,7 @@ public class Track : MonoBehaviour
     {
         if (_helper != null)
         {
-            _helper.LookAt(forward, Vector3.up);
+            _helper.LookAt(_helper.position + forward, Vector3.up);
             _helper.Rotate(0f, 0f, zAngle);
 
             return _helper.right;

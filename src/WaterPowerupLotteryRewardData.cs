@@ -23,7 +23,7 @@ public class WaterPowerupLotteryRewardData : LotteryRewardData, ISerializationCa
 	}
 	
 	public override bool IsAvailable(){
-		return App.User.HasUnlockedPowerup (User.Profile.PowerupType.WATER);
+		return !App.User.HasUnlockedPowerup (User.Profile.PowerupType.WATER);
 	}
 
 	public void OnBeforeSerialize() {

@@ -78,6 +78,17 @@ public class CoreScriptTests : GameTest
 		Assert.True(fade.gameObject.activeSelf && m.color.a < 1);
 		Frames(10);
 		Assert.False(fade.gameObject.activeSelf);
+		// With neither the intro nor the loop enabled, the alphas stay as they were.
+		AlphaAnimator still = Make<AlphaAnimator>(a =>
+		{
+			a.gameObject.AddComponent<MeshRenderer>();
+			Set(a, "_onEnable", new AlphaAnimator.State());
+			Set(a, "_onLoop", new AlphaAnimator.State { curve = AnimationCurve.Linear(0, 0, 1, 1), speed = 2 });
+			Set(a, "_onDisable", outro);
+			Set(a, "shaderColorParamName", "_Color");
+		});
+		Frames(5);
+		Assert.Equal(1, still.GetComponent<Renderer>().material.color.a);
 	}
 
 	[Fact]
@@ -97,6 +108,12 @@ public class CoreScriptTests : GameTest
 		Assert.True(toggle.animation.IsPlaying("Door"));
 		Frames(20);
 		Assert.False(toggle.animation.isPlaying);
+		toggle.ToggleAnim();
+		Frames(20);
+		Assert.False(toggle.animation.isPlaying);
+		toggle.ToggleAnim();
+		Frames(2);
+		Assert.True(toggle.animation.IsPlaying("Door"));
 	}
 
 	[Fact]

@@ -149,6 +149,38 @@ public class FlightTests : GameTest
 		planes[0].Resume();
 		Frames(1);
 		Assert.True(effects[0].activeSelf);
+		planes[0].Pause();
+		Frames(1);
+		planes[0].Resume();
+		Engine.Run(1);
+		Assert.True(effects[0].activeSelf);
+	}
+
+	[Fact]
+	public void AnAngleObjectiveGivesFewerPointsTheFurtherTheAirplaneIsTurnedFromItEitherWay()
+	{
+		Airplane a = Spawn();
+		var points = new List<float>();
+		foreach (float roll in new[] { 10f, -10f })
+		{
+			AcrobaticMissionObjective o = Make<AcrobaticMissionObjective>(g =>
+			{
+				BoxCollider box = g.gameObject.AddComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = new Vector3(100, 100, 100);
+				Set(g, "_airplaneStates", new[] { Airplane.State.Taxing, Airplane.State.Landed });
+				Set(g, "_triggerState", AcrobaticMissionObjective.TriggerState.Stay);
+				Set(g, "_isAngle", true);
+				Set(g, "_maxDelta", 30f);
+			});
+			o.transform.rotation = Quaternion.Euler(0, 0, roll);
+			o.EventPointsGained += points.Add;
+			o.Init(a);
+			o.Activate();
+			Frames(3);
+		}
+		Assert.Equal(2, points.Count);
+		Assert.All(points, p => Assert.Equal(1000, p, 0));
 	}
 
 	[Fact]

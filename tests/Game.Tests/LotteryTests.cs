@@ -44,6 +44,20 @@ public class LotteryTests : GameTest
 	}
 
 	[Fact]
+	public void PrizesListedMoreThanOnceStillLetTheReelStop()
+	{
+		App.User.LotteryRewardsData.AddRange(App.User.LotteryRewardsData.ToList());
+		App.User.LotteryRewardsData.AddRange(App.User.LotteryRewardsData.ToList());
+		App.User.LotteryTickets = 1;
+		Host.Tap("LotteryButton");
+		Host.Tap("SpinButton");
+		Engine.Run(1);
+		Host.Tap("SpinButton");
+		Engine.Run(1);
+		Assert.Equal(1, App.User.CurrentLotteryPrize);
+	}
+
+	[Fact]
 	public void WithoutATicketSpinDoesNothingAndAVideoGivesOne()
 	{
 		App.User.LotteryTickets = 0;
@@ -78,7 +92,9 @@ public class LotteryTests : GameTest
 	public void EachPrizeAwardsItsGoods()
 	{
 		int coins = App.User.SoftCurrency;
+		Assert.All(App.User.LotteryRewardsData, p => Assert.True(p.IsAvailable()));
 		foreach (LotteryRewardData prize in App.User.LotteryRewardsData) prize.Award();
+		Assert.Equal(new[] { typeof(CoinsLotteryRewardData) }, App.User.LotteryRewardsData.Where(p => p.IsAvailable()).Select(p => p.GetType()));
 		Assert.Equal(6, App.User.LotteryRewardsData.Count);
 		Assert.Equal(coins + 500, App.User.SoftCurrency);
 		Assert.True(App.User.Inventory.Contains(Resources.Load<AirplaneData>("Airplanes/Cub")));

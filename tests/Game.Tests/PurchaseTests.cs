@@ -90,6 +90,9 @@ public class PurchaseTests : GameTest
 		Show<OneTimeOfferScreen>();
 		Assert.Equal("Glider", Text("OneTimeOfferScreen/name"));
 		Assert.Equal("750", Text("OneTimeOfferScreen/price"));
+		Show<OneTimeOfferScreen>();
+		Frames(1);
+		Assert.Equal(1, Get<Transform>(Screen<OneTimeOfferScreen>(), "_spawnPoint").childCount);
 		Host.Tap("OfferBuyButton");
 		Assert.Contains(Localization.Get("PopupMoreCoinsNeeded"), Host.Screen());
 		Assert.Equal(new[] { "Starter" }, Owned());
@@ -118,6 +121,12 @@ public class PurchaseTests : GameTest
 		Assert.Equal(Localization.Get("AirplaneSelectOwned"), Text("DiscountCard2/realPrice"));
 		Host.Tap("DiscountBuy2");
 		Assert.Contains(Localization.Get("PopupAllPackItensOwned"), Host.Screen());
+		BillingService.Backend = new PayingBackend();
+		Show<MissionSelectController>();
+		int bought = 0;
+		Show<DiscountStoreScreen>().EventBoughtPack += () => bought++;
+		Host.Tap("DiscountBuy1");
+		Assert.Equal(1, bought);
 	}
 
 	[Fact]

@@ -164,6 +164,34 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void AnExploderPutsPartsItHidOrSentAfterTheAirplaneBackWhereTheyWere()
+	{
+		foreach (bool follow in new[] { false, true })
+		{
+			Rigidbody plane = Make<Rigidbody>();
+			plane.transform.position = new Vector3(0, 500, 0);
+			plane.velocity = new Vector3(0, 0, 50);
+			var parts = new GameObject("Parts");
+			parts.SetActive(false);
+			parts.transform.SetParent(plane.transform, false);
+			Rigidbody wing = new GameObject("Wing").AddComponent<Rigidbody>();
+			wing.transform.SetParent(parts.transform, false);
+			wing.transform.localPosition = new Vector3(-3, 0.5f, 0);
+			Exploder exploder = parts.AddComponent<Exploder>();
+			Set(exploder, "_explosionDirection", new Vector3(0, 10, 0));
+			Set(exploder, "_toFollowAirplaneDirection", follow);
+			Set(exploder, "_planeBody", plane);
+			parts.SetActive(true);
+			Frames(2);
+			Assert.Equal(follow, wing.gameObject.activeSelf);
+			Assert.True(!follow || wing.velocity.y > 5 && wing.velocity.z > 45);
+			exploder.RestoreBodies();
+			Assert.Equal(new Vector3(-3, 0.5f, 0), wing.transform.localPosition);
+			Assert.Equal(Quaternion.identity, wing.transform.localRotation);
+		}
+	}
+
+	[Fact]
 	public void TheTankersFuelCableStretchesToItsReceiverWhileAttached()
 	{
 		FreeFlight("Jet");
