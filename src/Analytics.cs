@@ -30,7 +30,7 @@ public class Analytics : AnalyticsBase<Analytics> {
 		Dictionary<string, object> p = Instance.BaseDictionary;
 		p.Add("order", 1);
 		p.Add("push_exp_id", 0);
-		Instance.Logger.LogEvent("ApplePopupPush:Yes", false);
+		Instance.Logger.LogEvent("ApplePopupPush:Yes", p, false);
 	}
 
 	public static void RemoteNotificationsRegistrationError(string error) {

@@ -131,7 +131,7 @@ public class Churn : MonoBehaviour
         get {
             if (BundleId == null || Region == null)
                 return null;
-            return string.Format(ConfigFileName, "ajsiosdjf");
+            return string.Format(ConfigFileName, App.UserId);
         }
     }
 
@@ -181,7 +181,7 @@ public class Churn : MonoBehaviour
         }
         
         _downloading = false;
-        if (!success && retries == 0)
+        if (!success && retries < 0)
         {
             Debug.LogWarning("[Churn] download failed - maximum attempts reached");
         }

@@ -287,6 +287,7 @@ public class CrossPromo : MonoBehaviour
                     var texture = new Texture2D(2, 2);
                     www.LoadImageIntoTexture(texture);
                     SaveImageToFile(campaign.ImageCachePath, texture);
+                    Destroy(texture);
                     campaign.isReady = true;
                     yield break;
                 }

@@ -149,7 +149,7 @@ public class WidgetFreeCoins : MonoBehaviour
 
     private void CheckIfHasVideoAdToShow()
     {
-        if (CanShowVideoAd())
+        if (_visible && CanShowVideoAd())
         {
             _managerIconVideoOrSurvey.UpdateIconAndCheckForSurvey();
             NGUITools.SetActive(buttonFreeCoins.gameObject, true);
@@ -199,7 +199,7 @@ public class WidgetFreeCoins : MonoBehaviour
 
     private float GetCurrentDay()
     {
-        return (float)AppDateTime.UtcNow.Subtract(new System.DateTime(2016, 1, 1)).TotalDays;
+        return AppDateTime.UtcNow.Subtract(new System.DateTime(2016, 1, 1)).Days;
     }
 
     private void OnApplicationPause(bool pauseStatus)
@@ -267,8 +267,6 @@ public class WidgetFreeCoins : MonoBehaviour
             int index = App.ABTestManager.GetGroup(ABTestManager.TestGroup.freeCoinsVideoAd);
             index = Mathf.Min(index, config.videoRewardPerGroup.Count - 1);
             _freeCoinsVideoReward = config.videoRewardPerGroup[index];
-
-            _freeCoinsVideoReward = 1000;
         }
     }
 }

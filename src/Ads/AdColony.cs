@@ -40,6 +40,9 @@ namespace Ads
 		
 		void OnDestroy()
 		{
+			global::AdColony.OnVideoStarted = null;
+			global::AdColony.OnVideoFinished = null;
+			global::AdColony.OnV4VCResult = null;
 		}
 
 		override

@@ -222,8 +222,8 @@ namespace Ads
 		private float GetCurrentDay()
 		{
 			TimeSpan span = AppDateTime.UtcNow.Subtract(new System.DateTime(2016, 1, 1));
-			// Fractional days since a fixed UTC epoch, so the value grows by 0.5 every 12 hours.
-			return (float)span.TotalDays;
+			// Whole days since a fixed UTC epoch, so the value grows by 1 at each UTC day change.
+			return span.Days;
 		}
 
 		private BRIBEVELPickFuConfigSurvey GetRandomValidSurvey(BRIBEVELPickFuConfigGroup group)
@@ -262,9 +262,8 @@ namespace Ads
 		private int GetUpdatedSurveysCounter()
 		{
 			float lastSurveyDay = PlayerPrefs.GetFloat(_keyBRIBEVELPickFuSurveyDay);
-			// The stored count counts only while the saved day value is within 0.1 days, about 2.4
-			// hours, of now. Example: saved 100.0 and now 100.05 return the stored count; now
-			// 100.2 returns 0.
+			// The stored count counts only while the saved day is today. Example: saved 100 and
+			// now 100 return the stored count; now 101 returns 0.
 			if(Mathf.Abs(lastSurveyDay - GetCurrentDay()) > 0.1f)
 			{
 				// we have not shown a survey today yet
@@ -276,11 +275,11 @@ namespace Ads
 		
 		private bool HasCachedSurvey()
 		{
-			// Ready means READY state, a chosen survey and both remote textures loaded.
+			// Ready means READY state, a chosen survey and the remote texture of each remote option loaded.
 			return _state == SurveyState.SURVEYSTATE_READY &&
 				   _chosenSurvey != null &&
-				   _chosenSurvey.remote_a_texture != null &&
-				   _chosenSurvey.remote_b_texture != null;
+				   (_chosenSurvey.remote_a_texture != null || !_chosenSurvey.IsValidString(_chosenSurvey.remote_a)) &&
+				   (_chosenSurvey.remote_b_texture != null || !_chosenSurvey.IsValidString(_chosenSurvey.remote_b));
 		}
 
 		private bool HasSurveyAlreadyBeenSeen(BRIBEVELPickFuConfigSurvey survey)
@@ -372,6 +371,7 @@ namespace Ads
                 {
 					// load failed.
 					_state = SurveyState.SURVEYSTATE_ERROR;							
+					yield break;
                 }
             }
 			
@@ -429,7 +429,14 @@ namespace Ads
 			if (_state == SurveyState.SURVEYSTATE_PENDING_SETUP || _state == SurveyState.SURVEYSTATE_ERROR)
 			{				
 				int testGroup = App.ABTestManager.GetGroup(ABTestManager.TestGroup.BRIBEVELPickFuTest);
+				if (testGroup >= GetConfigPickFu().Groups.Count)
+				{
+					return;
+				}
 				BRIBEVELPickFuConfigGroup group = GetConfigPickFu().Groups[testGroup];
+				_closeButtonVisible = group.closeButtonVisible;
+				_minAnswerLengthToBeValid = group.minAnswerLengthToBeValid;
+				_timeSimulatingProcessingAnswer = group.timeSimulatingProcessingAnswer;
 				
 				// Null when every survey in the group is invalid or already seen; the state then
 				// stays unchanged and no survey is cached.
@@ -450,9 +457,9 @@ namespace Ads
 			}
 			else if(_state == SurveyState.SURVEYSTATE_READY)
 			{
-				// A READY survey lacking either remote texture is dropped, so the next check
+				// A READY survey lacking the texture of a remote option is dropped, so the next check
 				// chooses again.
-				if (_chosenSurvey != null && (_chosenSurvey.remote_a_texture == null || _chosenSurvey.remote_b_texture == null))
+				if (_chosenSurvey != null && !HasCachedSurvey())
 				{
 					// ready but can't find this texture, reset.
 					_chosenSurvey = null;

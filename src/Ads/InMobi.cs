@@ -27,8 +27,7 @@ namespace Ads
 		private bool _showPending;
 		private int _slotId = -1;
 		/// <summary>
-		/// Location tagged on close, impression and click events; it is set only when Show finds an
-		/// ad already ready.
+		/// Location tagged on close, impression and click events; it is set by each Show.
 		/// </summary>
 		private string _showingLocation = string.Empty;
 		private string _loadingLocation = string.Empty;
@@ -150,6 +149,7 @@ namespace Ads
 			else
 			{
 				_showPending = true;
+				_showingLocation = location;
 				_loadingLocation = location;
 				Load();
 			}
@@ -162,7 +162,7 @@ namespace Ads
 
 		public override void Cache(string location)
 		{
-			if (InMobiAndroid.getInterstitialState(m_interstitialKey))
+			if (!InMobiAndroid.getInterstitialState(m_interstitialKey))
 			{
 				_loadingLocation = location;
 				Load();

@@ -36,6 +36,7 @@ namespace Ads
 
         private void OnDestroy()
         {
+            global::Vungle.onAdFinishedEvent -= _adFinishedHandler;
         }
 
         public override void Show()
@@ -74,6 +75,10 @@ namespace Ads
         /// Static and built on first use, so every instance shares one start handler.
         /// </summary>
         private static Action _adStartedHandler;
+        /// <summary>
+        /// Built on first use, subscribed at most once and removed again in OnDestroy.
+        /// </summary>
+        private Action<global::Vungle.AdFinishedEventArgs> _adFinishedHandler;
         public override void ShowIncentivized(Action<bool> completed)
         {
 			Debug.Log("Chama método de mostrar videos incentivados da vungle");
@@ -90,8 +95,9 @@ namespace Ads
                 AdsAnalytics.TrackVideoAdEvent(AdsAnalytics.AdEventVideoEnum.AdEventVideoImpression, AdsAnalytics.kVideoProviderVungle);
             };
             
+            global::Vungle.onAdStartedEvent -= _adStartedHandler;
             global::Vungle.onAdStartedEvent += _adStartedHandler;
-            global::Vungle.onAdFinishedEvent += args =>
+            if(_adFinishedHandler == null) _adFinishedHandler = args =>
             {
                 AdsAnalytics.TrackVideoAdEvent(AdsAnalytics.AdEventVideoEnum.AdEventVideoImpressionFinished, AdsAnalytics.kVideoProviderVungle);
 
@@ -103,6 +109,8 @@ namespace Ads
                     _completed = null;
                 }
             };
+            global::Vungle.onAdFinishedEvent -= _adFinishedHandler;
+            global::Vungle.onAdFinishedEvent += _adFinishedHandler;
             // Uses the same playAd arguments as the plain Show.
             global::Vungle.playAd(false, String.Empty, 6);
         }

@@ -28,11 +28,14 @@ public class AdsTests : ServerTest
 		Start();
 		Engine.Run(1);
 		Assert.True(App.Ads.ShowInterstitial("Home"));
-		bool watched = false;
-		Assert.True(App.Ads.ShowVideo(w => watched = w));
-		Engine.Run(1);
-		Assert.True(watched);
-		Assert.Equal(new[] { "ad:i:any:r", "ad:v:vu:i", "ad:v:vu:v" }, AdEvents());
+		int watched = 0;
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(App.Ads.ShowVideo(w => watched += w ? 1 : 0));
+			Engine.Run(1);
+		}
+		Assert.Equal(2, watched);
+		Assert.Equal(new[] { "ad:i:any:r", "ad:v:vu:i", "ad:v:vu:v", "ad:v:vu:i", "ad:v:vu:v" }, AdEvents());
 		Serve(j => j["InMobi"]["Enabled"] = j["AppLovin"]["Enabled"] = false);
 		Restart();
 		Engine.Run(1);
@@ -41,19 +44,33 @@ public class AdsTests : ServerTest
 	}
 
 	[Fact]
-	public void FreeCoinsPlayAVideoAddTheCoinsAndOfferOneMore()
+	public void AnInterstitialRequestWithNoneLoadedLoadsOne()
+	{
+		Serve(j => j["AppLovin"]["Enabled"] = false);
+		Start();
+		Engine.Run(1);
+		Assert.True(App.Ads.ShowInterstitial("Home"));
+		Assert.False(App.Ads.ShowInterstitial("Home"));
+		Engine.Run(0.2f);
+		Assert.True(Object.FindObjectOfType<Ads.InMobi>().IsReady("Home"));
+	}
+
+	[Fact]
+	public void FreeCoinsPlayAVideoAddTheGroupsCoinsOfferOneMoreAndStayHiddenWhenNotVisible()
 	{
 		Serve(j => j["BRIBEVELPickFu"]["Enabled"] = false);
 		Start();
 		int coins = App.User.SoftCurrency;
 		Host.Tap("FreeCoinsButton");
 		Engine.Run(1);
-		// The first commit's WidgetFreeCoins sets the reward to 1000 over the config group's value.
-		Assert.Equal(coins + 1000, App.User.SoftCurrency);
+		Assert.Equal(coins + 500, App.User.SoftCurrency);
 		Assert.Contains("rightButtonLabel: Watch one more", Host.Screen());
 		Host.Tap("ButtonRight");
 		Engine.Run(1);
-		Assert.Equal(coins + 2000, App.User.SoftCurrency);
+		Assert.Equal(coins + 1000, App.User.SoftCurrency);
+		Object.FindObjectOfType<WidgetFreeCoins>().Visible = false;
+		Engine.Run(2);
+		Assert.Null(GameObject.Find("FreeCoinsButton"));
 	}
 
 	[Fact]
@@ -99,16 +116,46 @@ public class AdsTests : ServerTest
 			Assert.IsNotType<Ads.BRIBEVELPickFu>(App.Ads.NextVideo);
 			Host.Tap(i == 0 ? "PictureAButton" : "CloseButton");
 			Engine.Run(3.5f);
-			Assert.Equal(coins + 1000, App.User.SoftCurrency);
+			Assert.Equal(coins + 500, App.User.SoftCurrency);
 			Assert.Null(Object.FindObjectOfType<WidgetBRIBEVELPickFu>());
 		}
 		Assert.IsNotType<Ads.BRIBEVELPickFu>(App.Ads.NextVideo);
 		Host.Tap("FreeCoinsButton");
 		Engine.Run(1);
-		Assert.Equal(coins + 2000, App.User.SoftCurrency);
+		Assert.Equal(coins + 1000, App.User.SoftCurrency);
 		Assert.Equal(4, Server.Requests.Count(r => r.Contains("/pickfu/") && r.EndsWith(" 200")));
 		Assert.Equal("red", Logged("BRIBEVELPickFuAnswer").Single().Parameters["Answer"]);
 		Assert.Equal(1, PlayerPrefs.GetInt("keyBRIBEVELPickFuSurveyCounterCurrentDay"));
 		Assert.Equal(2, PlayerPrefs.GetString("keyBRIBEVELPickFuSurveysAlreadyShown").Split(',').Length);
+	}
+
+	[Fact]
+	public void SurveysWithALocalPictureShowOncePerDayAndAGroupOutsideTheConfigIsNotReady()
+	{
+		Serve(j =>
+		{
+			JToken group = j["BRIBEVELPickFu"]["Groups"][0], survey = group["surveys"][0];
+			survey["local_a"] = "PickFu/red";
+			survey["remote_a"] = "";
+			JToken second = survey.DeepClone();
+			second["id"] = "survey02";
+			((JArray)group["surveys"]).Add(second);
+			group["maxNumberOfSurveysPerDay"] = 1;
+		});
+		Start();
+		Engine.Run(1);
+		var now = typeof(AppDateTime).GetField("_serverTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		foreach (int hour in new[] { 6, 9, 33 })
+		{
+			now.SetValue(null, new System.DateTime(2026, 12, 18).AddHours(hour));
+			Engine.Run(2.5f);
+			Assert.Equal(hour != 9, App.Ads.NextVideo is Ads.BRIBEVELPickFu);
+			if (hour == 9) continue;
+			Host.Tap("FreeCoinsButton");
+			Assert.Contains("question: Which paint job", Host.Screen());
+			Host.Tap("CloseButton");
+		}
+		Get<System.Collections.Generic.Dictionary<ABTestManager.TestGroup, int>>(App.ABTestManager, "_abTestGroups")[ABTestManager.TestGroup.BRIBEVELPickFuTest] = 1;
+		Assert.False(Object.FindObjectOfType<Ads.BRIBEVELPickFu>().IsReady());
 	}
 }

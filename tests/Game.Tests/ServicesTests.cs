@@ -78,6 +78,7 @@ public class ServicesTests : ServerTest
 		Assert.Equal(3, App.RemoteConfig.Get<Provider>("AdColony").Priority);
 		Assert.NotEmpty(Logged("RemoteConfigUpdated").Single().Parameters["Hash"] as string);
 		Assert.Equal("at_risk", Object.FindObjectOfType<Churn>().GetUserInfo().segment);
+		Assert.Contains("GET /203.0.113.10/request_segment?fiu=" + App.UserId + " 200", Server.Requests);
 		Server.Stop();
 		Restart();
 		Engine.Run(1);
