@@ -429,11 +429,12 @@ namespace Ads
 			if (_state == SurveyState.SURVEYSTATE_PENDING_SETUP || _state == SurveyState.SURVEYSTATE_ERROR)
 			{				
 				int testGroup = App.ABTestManager.GetGroup(ABTestManager.TestGroup.BRIBEVELPickFuTest);
-				if (testGroup >= GetConfigPickFu().Groups.Count)
+				BRIBEVELPickFuConfig config = GetConfigPickFu();
+				if (testGroup >= config.Groups.Count)
 				{
 					return;
 				}
-				BRIBEVELPickFuConfigGroup group = GetConfigPickFu().Groups[testGroup];
+				BRIBEVELPickFuConfigGroup group = config.Groups[testGroup];
 				_closeButtonVisible = group.closeButtonVisible;
 				_minAnswerLengthToBeValid = group.minAnswerLengthToBeValid;
 				_timeSimulatingProcessingAnswer = group.timeSimulatingProcessingAnswer;
