@@ -32,7 +32,7 @@ public class HudInstrumentNeedle : MonoBehaviour
 	public void Init()
 	{
 		_rotationAxis.Normalize();
-		_initialRotation = base.gameObject.transform.localRotation;
+		_initialRotation = gameObject.transform.localRotation;
 		_cruiseSpeed.SetValues(App.User.SelectedAirplane, true, _maxValue, _minValue, _minAngleDegrees, _maxAngleDegrees);
 		_dangerSpeed.SetValues(App.User.SelectedAirplane, false, _maxValue, _minValue, _minAngleDegrees, _maxAngleDegrees);
 	}
@@ -41,21 +41,21 @@ public class HudInstrumentNeedle : MonoBehaviour
 	{
 		if (instrumentValue < App.User.SelectedAirplane.CruiseSpeedStart && altitude > 10f)
 		{
-			if (!(_alertTween).enabled)
+			if (!_alertTween.enabled)
 			{
 				_alertTween.PlayForward();
 			}
 		}
-		else if ((_alertTween).enabled)
+		else if (_alertTween.enabled)
 		{
 			_alertTween.ResetToBeginning();
-			(_alertTween).enabled = false;
+			_alertTween.enabled = false;
 		}
 		instrumentValue = Mathf.Clamp(instrumentValue, _minValue, _maxValue);
-		float num = (instrumentValue - _minValue) / (_maxValue - _minValue);
-		num = Mathf.Clamp(num, 0f, 1f);
-		float num2 = _minAngleDegrees + (_maxAngleDegrees - _minAngleDegrees) * num;
-		base.gameObject.transform.localRotation = _initialRotation;
-		base.gameObject.transform.Rotate(_rotationAxis, num2);
+		float fraction = (instrumentValue - _minValue) / (_maxValue - _minValue);
+		fraction = Mathf.Clamp(fraction, 0f, 1f);
+		float angle = _minAngleDegrees + (_maxAngleDegrees - _minAngleDegrees) * fraction;
+		gameObject.transform.localRotation = _initialRotation;
+		gameObject.transform.Rotate(_rotationAxis, angle);
 	}
 }
