@@ -13,15 +13,15 @@ public class DropObjectiveCreator : MonoBehaviour {
 	private List<MissionArea> _areas;
 	
 	public DropObjective Create( MissionSpot currentSpot, MissionArea a1, MissionArea a2 ){
-		var num = Random.Range (0, _areas.Count);
-		var area = _areas [num];
+		var areaIndex = Random.Range (0, _areas.Count);
+		var area = _areas [areaIndex];
 		while (area == a1 || area == a2) {
-			num = Random.Range (0, _areas.Count);
-			area = _areas [num];
+			areaIndex = Random.Range (0, _areas.Count);
+			area = _areas [areaIndex];
 		}
-		var num2 = Random.Range (0, _dropObjects.Count);
-		var dropObject = _dropObjects [num2];
-		return new DropObjective(currentSpot, _icon, area, dropObject, num, num2);
+		var dropObjectIndex = Random.Range (0, _dropObjects.Count);
+		var dropObject = _dropObjects [dropObjectIndex];
+		return new DropObjective(currentSpot, _icon, area, dropObject, areaIndex, dropObjectIndex);
 	}
 
 	public DropObjective Create(MissionSpot currentSpot,int arean, int dropn) {
