@@ -71,13 +71,13 @@ public class FreeFlightMissionButton : MonoBehaviour {
 		popupScreen.EventCancelPressed -= CancelPopup;
 
 		if (_objectives [0] is PassengersObjective) {
-			var SavedObj = new System.Collections.Generic.List<PassengersObjectiveSave>();
+			var savedObjectives = new System.Collections.Generic.List<PassengersObjectiveSave>();
 			foreach( FreeFlightObjective obj in _objectives ){
-				var pos = new PassengersObjectiveSave();
-				pos.CreateP(((PassengersObjective)obj)._from.SpotName,((PassengersObjective)obj)._to.SpotName,((PassengersObjective)obj).ProgressTotal);
-				SavedObj.Add(pos);
+				var save = new PassengersObjectiveSave();
+				save.CreateP(((PassengersObjective)obj)._from.SpotName,((PassengersObjective)obj)._to.SpotName,((PassengersObjective)obj).ProgressTotal);
+				savedObjectives.Add(save);
 			}
-			App.SavedObjectives = SavedObj;
+			App.SavedObjectives = savedObjectives;
 		}
 
 		App.GotoAirplaneSelect ();

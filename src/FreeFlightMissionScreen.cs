@@ -96,8 +96,8 @@ public class FreeFlightMissionScreen : UIScreen {
 		}
 	}
 
-	private void ToggleTriangle ( bool _toDown ) {
-		if (_toDown) {
+	private void ToggleTriangle ( bool toDown ) {
+		if (toDown) {
 			_triangleSprite.transform.localEulerAngles = new Vector3(0, 0, 90);
 		} else {
 			_triangleSprite.transform.localEulerAngles = new Vector3(0, 0, -90);
@@ -148,25 +148,25 @@ public class FreeFlightMissionScreen : UIScreen {
 	}
 
 	public void HangarButton() {
-		var SavedObj = new System.Collections.Generic.List<PassengersObjectiveSave>();
-		foreach (FreeFlightObjective obje in _objectivesList) {
-			if( obje is PassengersObjective){
-				var pos = new PassengersObjectiveSave();
-				pos.CreateP(((PassengersObjective)obje)._from.SpotName,((PassengersObjective)obje)._to.SpotName,((PassengersObjective)obje).ProgressTotal);
-				SavedObj.Add(pos);
+		var savedObjectives = new System.Collections.Generic.List<PassengersObjectiveSave>();
+		foreach (FreeFlightObjective objective in _objectivesList) {
+			if( objective is PassengersObjective){
+				var save = new PassengersObjectiveSave();
+				save.CreateP(((PassengersObjective)objective)._from.SpotName,((PassengersObjective)objective)._to.SpotName,((PassengersObjective)objective).ProgressTotal);
+				savedObjectives.Add(save);
 			}else
-			if( obje is RescueObjective){
-				var pos = new PassengersObjectiveSave();
-				pos.CreateR(((RescueObjective)obje)._areanumber,((RescueObjective)obje).MissionSpot.SpotName);
-				SavedObj.Add(pos);
+			if( objective is RescueObjective){
+				var save = new PassengersObjectiveSave();
+				save.CreateR(((RescueObjective)objective)._areanumber,((RescueObjective)objective).MissionSpot.SpotName);
+				savedObjectives.Add(save);
 			}else
-			if( obje is DropObjective ){
-				var pos = new PassengersObjectiveSave();
-				pos.CreateD(((DropObjective)obje)._areanumber,((DropObjective)obje)._dropnumber, obje.MissionSpot.SpotName);
-				SavedObj.Add(pos);
+			if( objective is DropObjective ){
+				var save = new PassengersObjectiveSave();
+				save.CreateD(((DropObjective)objective)._areanumber,((DropObjective)objective)._dropnumber, objective.MissionSpot.SpotName);
+				savedObjectives.Add(save);
 			}
 		}
-		App.SavedObjectives = SavedObj;
+		App.SavedObjectives = savedObjectives;
 
 		App.GotoAirplaneSelect ();
 	}
