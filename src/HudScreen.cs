@@ -691,28 +691,28 @@ public class HudScreen : UIScreen
 		icon.GetComponent<WorldToScreenIcon>().SetTarget(target);
 	}
 
-	public void ChangePosition(int obj)
+	public void ChangePosition(int position)
 	{
 		if(_racePositionLabel.gameObject.activeSelf == false)
 		{
 			_racePositionLabel.gameObject.SetActive(true);
 		}
 
-		if(obj == 1)
+		if(position == 1)
 		{
-			_racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationFirst");
+			_racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationFirst");
 		}
-		else if(obj == 2)
+		else if(position == 2)
 		{
-			_racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationSecond");
+			_racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationSecond");
 		}	
-		else if(obj == 3)
+		else if(position == 3)
 		{
-			_racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationThird");
+			_racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationThird");
 		}
 		else
 		{
-			_racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationForth");
+			_racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationForth");
 		}
 	}
 

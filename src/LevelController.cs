@@ -275,8 +275,7 @@ public partial class LevelController : MonoBehaviour {
     }
 
     private float TurbulenceFactorForAltitude(float altitude) {
-        float a = 1e-07f * Mathf.Pow(altitude, 2f) + 0.00049f * altitude - 0.325f;
-        return Mathf.Clamp01(a);
+        return Mathf.Clamp01(1e-07f * Mathf.Pow(altitude, 2f) + 0.00049f * altitude - 0.325f);
     }
 
     private void Awake() {
@@ -966,14 +965,14 @@ public partial class LevelController : MonoBehaviour {
     }
 
     private void CheckRegionUnlocked() {
-        int starts = App.User.TotalStars();
+        int stars = App.User.TotalStars();
         foreach (RegionData region in App.User.Regions) {
             if (region.LevelRequiredToUnlock != null) {
                 if (!region.IsUnlocked && region.LevelRequiredToUnlock.IsCompleted) {
                     region.Unlock();
                     _regionJustUnlocked = true;
                 }
-            } else if (starts >= region.StarsNeeded && !region.IsUnlocked) {
+            } else if (stars >= region.StarsNeeded && !region.IsUnlocked) {
                 region.Unlock();
                 _regionJustUnlocked = true;
             }
@@ -1120,13 +1119,13 @@ public partial class LevelController : MonoBehaviour {
         }
 
         _radio.Clear();
-        RadioMsg m = ScriptableObject.CreateInstance<RadioMsg>();
-        m.Init("FreeFlightRadioMessage1_5", 10f);
-        _radio.EnqueueMsg(m);
+        RadioMsg message1 = ScriptableObject.CreateInstance<RadioMsg>();
+        message1.Init("FreeFlightRadioMessage1_5", 10f);
+        _radio.EnqueueMsg(message1);
 
-        RadioMsg m2 = ScriptableObject.CreateInstance<RadioMsg>();
-        m2.Init("FreeFlightRadioMessage1_3", 30f, false, true);
-        _radio.EnqueueMsg(m2);
+        RadioMsg message2 = ScriptableObject.CreateInstance<RadioMsg>();
+        message2.Init("FreeFlightRadioMessage1_3", 30f, false, true);
+        _radio.EnqueueMsg(message2);
 
         Analytics.CompleteMissionFreeFlight(objective, 0f);
     }
@@ -1303,8 +1302,8 @@ public partial class LevelController : MonoBehaviour {
         }
     }
 
-    private void ChangedRacePosition(int obj) {
-        _hudScreen.ChangePosition(obj);
+    private void ChangedRacePosition(int position) {
+        _hudScreen.ChangePosition(position);
     }
 
     private void ShowHud() {
@@ -1426,11 +1425,11 @@ public partial class LevelController : MonoBehaviour {
     public void PauseLogic() {
         GameTime.Pause();
 
-        if ((bool)_airPlaneController) {
+        if (_airPlaneController) {
             _airPlaneController.Pause();
         }
 
-        if ((bool)_airplane) {
+        if (_airplane) {
             _airplane.Pause();
         }
 
