@@ -86,14 +86,12 @@ public class AcrobaticMissionObjective : MissionObjective
 
     private float CheckAngle()
     {
-        float objAngle, airAngle, delta;
+        float objAngle, airAngle;
 
         objAngle = this.transform.eulerAngles.z;
         airAngle = _airplane.transform.eulerAngles.z;
 
-        delta = Mathf.DeltaAngle(objAngle, airAngle);
-
-        return delta;
+        return Mathf.DeltaAngle(objAngle, airAngle);
     }
 
     private bool AirplaneStateValid(Airplane airplane)

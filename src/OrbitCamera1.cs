@@ -206,10 +206,8 @@ public class OrbitCamera1 : AircraftCamera
 	{
 		if (_shakeActive) {
 		
-			float x = _shakeAnimX.Evaluate (Time.time);
-			float y = _shakeAnimY.Evaluate (Time.time);
-			_shakeOffset.x = x;
-			_shakeOffset.y = y;
+			_shakeOffset.x = _shakeAnimX.Evaluate (Time.time);
+			_shakeOffset.y = _shakeAnimY.Evaluate (Time.time);
 			// The shake ends only once Time.time passes the last key of both curves. A looping
 			// shake then builds a new random one.
 			if (Time.time > _shakeAnimX[_shakeAnimX.length - 1].time) {

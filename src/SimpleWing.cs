@@ -84,14 +84,13 @@ public class SimpleWing : AircraftAttachment {
 		float coefficientCL = _aerofoil.CL.Evaluate(_angleOfAttack);
 		coefficientCL = coefficientCL * liftModifier;
 		
-		float v = _wingArea;
 		float density = 1.29f;
 		float velmagn = wingVelocity.magnitude;
-		lift = coefficientCL * v * 0.5f * density *(velmagn *velmagn);
+		lift = coefficientCL * _wingArea * 0.5f * density *(velmagn *velmagn);
         float coefficientCD = _aerofoil.CD.Evaluate(_angleOfAttack);
 		coefficientCD *= dragModifier;		
 		
-		drag = 0.5f * coefficientCD * density*(velmagn*velmagn)*v;
+		drag = 0.5f * coefficientCD * density*(velmagn*velmagn)*_wingArea;
 		
 		//Get coefficient Cm
 		

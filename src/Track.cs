@@ -97,9 +97,7 @@ public class Track : MonoBehaviour
         TrackControlPoint[] controlPoints = null;
         Transform[] controlPointsTransform = null;
         
-        bool res = UpdateControlPoints(ref controlPoints, ref controlPointsTransform);
-
-        if (!res)
+        if (!UpdateControlPoints(ref controlPoints, ref controlPointsTransform))
             return;
 
         Gizmos.color = Color.blue;
