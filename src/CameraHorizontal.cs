@@ -58,8 +58,8 @@ public class CameraHorizontal : MonoBehaviour
 
         if (_fieldOfView == 0)
         {
-            float vFov = 2 * Mathf.Atan(Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad / 2) * camera.aspect);
-            _fieldOfView = vFov * Mathf.Rad2Deg;
+            float hFov = 2 * Mathf.Atan(Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad / 2) * camera.aspect);
+            _fieldOfView = hFov * Mathf.Rad2Deg;
         }
     }
 

@@ -24,7 +24,7 @@ public class Exploder : MonoBehaviour, Framework.GameObjectPool.IPoolable
 
     void OnEnable()
     {
-        Rigidbody rigidbody = transform.parent.rigidbody;
+        Rigidbody parentBody = transform.parent.rigidbody;
         _bodies = GetComponentsInChildren<Rigidbody>();
         _bodiesInitialPosition = new Vector3[_bodies.Length + 1];
         _bodiesInitialRotation = new Quaternion[_bodies.Length + 1];
@@ -34,7 +34,7 @@ public class Exploder : MonoBehaviour, Framework.GameObjectPool.IPoolable
             _bodiesInitialRotation[index] = _bodies[index].transform.localRotation;
             if (_toFollowAirplaneDirection)
             {
-                _bodies[index].velocity = rigidbody.velocity;
+                _bodies[index].velocity = parentBody.velocity;
                 _bodies[index].transform.parent = null;
             }
             if (!_toFollowAirplaneDirection && Random.value > _showChance)

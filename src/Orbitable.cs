@@ -163,8 +163,8 @@ abstract public class Orbitable : MonoBehaviour
 	public void SetRotation(float x, float y, float distance)
 	{
 		Quaternion rotation = Quaternion.Euler(x, y, 0);
-		Vector3 dd = new Vector3(0.0f, 0.0f, -distance);
-		Vector3 position = rotation * dd + _target.position;
+		Vector3 offset = new Vector3(0.0f, 0.0f, -distance);
+		Vector3 position = rotation * offset + _target.position;
 			
 		transform.rotation = rotation;			
 		transform.position = position;	

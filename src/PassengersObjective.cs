@@ -58,7 +58,7 @@ public class PassengersObjective : FreeFlightObjective
 
         _passengersOnBoard = maxPassengers;
 
-        base.ProgressPrepare(_passengersOnBoard);
+        ProgressPrepare(_passengersOnBoard);
     }
     
     private void OnLandedTo(MissionSpot spot)

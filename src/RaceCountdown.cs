@@ -8,10 +8,10 @@ public class RaceCountdown : MonoBehaviour
     private UILabel _label;
     
     [SerializeField]
-    private Framework.AudioClipInfo beep1;
+    private Framework.AudioClipInfo _startBeep;
     
     [SerializeField]
-    private Framework.AudioClipInfo beep2;
+    private Framework.AudioClipInfo _countBeep;
     
     private uint _from;
     private uint _to;
@@ -104,11 +104,11 @@ public class RaceCountdown : MonoBehaviour
     {
         if (_end)
         {
-            Framework.AudioSourceExtensions.PlayOneShot(audio, beep1);
+            Framework.AudioSourceExtensions.PlayOneShot(audio, _startBeep);
         }
         else
         {
-            Framework.AudioSourceExtensions.PlayOneShot(audio, beep2);
+            Framework.AudioSourceExtensions.PlayOneShot(audio, _countBeep);
         }
     }
 }
