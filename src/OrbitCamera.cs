@@ -8,7 +8,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(Camera))]
-public class OrbitCamera1 : AircraftCamera
+public class OrbitCamera : AircraftCamera
 {
 	[SerializeField]
 	float 			_restoreCameraTime = 2.0f;
