@@ -34,9 +34,9 @@ public class DropObjective : FreeFlightObjective {
 	}
 
 	private void EnterArea( MissionArea area, GameObject go ){
-		var ap = NGUITools.FindInParents<Airplane>(go);
-		ap.EventObjectDropped += ObjectDropped;
-		ap.EnterDropZone(_dropObject, _dropZone);
+		var airplane = NGUITools.FindInParents<Airplane>(go);
+		airplane.EventObjectDropped += ObjectDropped;
+		airplane.EnterDropZone(_dropObject, _dropZone);
 	}
 
 	public void ObjectDropped ( DropObject dropObject ) {
@@ -45,9 +45,9 @@ public class DropObjective : FreeFlightObjective {
 
 	
 	private void ExitArea( MissionArea area, GameObject go ){
-		var ap = NGUITools.FindInParents<Airplane>(go);
-		ap.EventObjectDropped -= ObjectDropped;
-		ap.ExitDropZone();
+		var airplane = NGUITools.FindInParents<Airplane>(go);
+		airplane.EventObjectDropped -= ObjectDropped;
+		airplane.ExitDropZone();
 	}
 	
 	public override string GetDescription () {
