@@ -271,7 +271,6 @@ public partial class LevelController : MonoBehaviour {
             this._airplane.Model.transform.localPosition = Vector3.Lerp(startPosition, endPosition, progress);
             yield return new WaitForSeconds(0.01666667f);
         }
-        yield break;
     }
 
     private float TurbulenceFactorForAltitude(float altitude) {
@@ -818,7 +817,6 @@ public partial class LevelController : MonoBehaviour {
         }
 
         yield return App.ScreenOverlay.FadeFromBlack();
-        yield break;
     }
 
     private IEnumerator EndMissionCutscene(bool star1, bool star2, bool star3, int reward, int videoReward, int previousXP, int xpReward) {
@@ -843,8 +841,6 @@ public partial class LevelController : MonoBehaviour {
             PauseLogic();
             _missionCompleteScreen.Show(star1, star2, star3, reward, videoReward, previousXP, xpReward);
         }
-
-        yield break;
     }
 
     private void SetControlArcade() {
@@ -1388,7 +1384,6 @@ public partial class LevelController : MonoBehaviour {
         yield return App.ScreenOverlay.FadeFromBlack();
 
         _hudScreen.ShowTryAgain();
-        yield break;
     }
 
     private void OnEnterCheckpoint() {
@@ -1719,7 +1714,7 @@ public partial class LevelController : MonoBehaviour {
             _timeScale = 1;
         }
 
-        Time.timeScale = _timeScale * 1.0f;
+        Time.timeScale = _timeScale;
     }
 
     private void OnApplicationPause(bool paused) {
