@@ -45,18 +45,18 @@ public class ArcadeAirplaneController : AirplaneController
 		float aileronTilt = VectorUtil.Dot2d (gravity.x, gravity.z, _neutralPositionZ.x, _neutralPositionZ.z) * Airplane.Config.RollMultiplier;
 		float elevatorTilt = VectorUtil.Dot2d (gravity.y, gravity.z, _neutralPositionY.y, _neutralPositionY.z) * Airplane.Config.PitchMultiplier;
 		
-		// convert airplane's angles to radians
-		float bankRad = Mathf.Sin (Airplane.Aircraft.GetBankDegrees () * Mathf.Deg2Rad);
+		// sines of the airplane's angles
+		float bankSine = Mathf.Sin (Airplane.Aircraft.GetBankDegrees () * Mathf.Deg2Rad);
 		// These are sines, not radians. A 30 degree bank gives 0.5, which is added to the aileron
 		// target.
-		float attitudeRad = Mathf.Sin (Airplane.Aircraft.GetAttitudeDegrees () * Mathf.Deg2Rad);
+		float attitudeSine = Mathf.Sin (Airplane.Aircraft.GetAttitudeDegrees () * Mathf.Deg2Rad);
 		
 		// apply bank & attitude
-		float aileronValue = aileronTilt + bankRad;
-		float elevatorValue = elevatorTilt - attitudeRad;
+		float aileronValue = aileronTilt + bankSine;
+		float elevatorValue = elevatorTilt - attitudeSine;
 
 		// calculate rudder implicitly
-		_rudderTilt = bankRad * Airplane.Config.RudderFactor;
+		_rudderTilt = bankSine * Airplane.Config.RudderFactor;
 
 		// smooth fly
 		_aileron = Mathf.Lerp (_aileron, aileronValue, Airplane.Config.AileronSmooth);

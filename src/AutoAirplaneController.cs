@@ -39,11 +39,11 @@ public class AutoAirplaneController : AirplaneController
 	protected override void CalulateAerofoils (out float aileron, out float elevator, out float rudder)
 	{
 		float aileronTilt = _horizontal;
-		float attitudeRad = Mathf.Sin (Airplane.Aircraft.GetAttitudeDegrees () * Mathf.Deg2Rad);
+		float attitudeSine = Mathf.Sin (Airplane.Aircraft.GetAttitudeDegrees () * Mathf.Deg2Rad);
 
 		// Subtracting the attitude sine pulls the elevator target back. At an attitude of 30
 		// degrees with _vertical at 0, the target is -0.5.
-		float elevatorTilt = _vertical - attitudeRad;
+		float elevatorTilt = _vertical - attitudeSine;
 
 		// smooth fly
 		_aileron = Mathf.Lerp (_aileron, aileronTilt, Airplane.Config.AileronSmooth);

@@ -27,11 +27,11 @@ public class KeyboardAirplaneController : AirplaneController
 		float hor = Input.GetAxis("Horizontal");
 		float ver = Input.GetAxis("Vertical");
 		float aileronTilt = hor;
-		float attitudeRad = Mathf.Sin (Airplane.Aircraft.GetAttitudeDegrees () * Mathf.Deg2Rad);
+		float attitudeSine = Mathf.Sin (Airplane.Aircraft.GetAttitudeDegrees () * Mathf.Deg2Rad);
 
 		// With Vertical at 1 and an attitude of 90 degrees, the sine is 1 and the elevator target
 		// becomes 0.
-		float elevatorTilt = ver - attitudeRad;
+		float elevatorTilt = ver - attitudeSine;
 
 		// smooth fly
 		_aileron = Mathf.Lerp (_aileron, aileronTilt, Airplane.Config.AileronSmooth);

@@ -45,7 +45,7 @@ public class OrbitCamera : AircraftCamera
 	
 	float 			_currentBank;
 	
-	Vector2 		originalPos;
+	Vector2 		originalAngles;
 	float 			_restoreCameraDelayTime;
 	float 			_restoreCameraCurrentTime;
 
@@ -55,7 +55,7 @@ public class OrbitCamera : AircraftCamera
 
 	private void OnEnable()
 	{
-		// The local angles give the starting yaw and pitch. The pitch is kept in originalPos as
+		// The local angles give the starting yaw and pitch. The pitch is kept in originalAngles as
 		// the restore target.
 		Vector3 angles = transform.localEulerAngles;
 		x = angles.y;
@@ -63,7 +63,7 @@ public class OrbitCamera : AircraftCamera
 
 		target = transform.root;
 
-		originalPos = new Vector2(x,y);
+		originalAngles = new Vector2(x,y);
 		// Rises from 0 to 1 over curve times 0 to 2.
 		_restoreCurve = AnimationCurve.EaseInOut(0.0f, 0.0f, 2.0f, 1.0f);
 
@@ -140,7 +140,7 @@ public class OrbitCamera : AircraftCamera
 					float factor = _restoreCurve.Evaluate (_restoreCameraCurrentTime += GameTime.DeltaTime * 0.1f);
 					// apply angle					
 					x = Mathf.LerpAngle (x, angles.y, factor);
-					y = Mathf.LerpAngle (y, originalPos.y, factor);
+					y = Mathf.LerpAngle (y, originalAngles.y, factor);
 				}
 			}			
 		}
@@ -173,7 +173,7 @@ public class OrbitCamera : AircraftCamera
 		
 		Vector3 angles = target.transform.rotation.eulerAngles;
 		x = angles.y;
-		y = originalPos.y;
+		y = originalAngles.y;
 		_currentBank = angles.z;
 		
 		Quaternion rotation = Quaternion.Euler(y, x, _currentBank);

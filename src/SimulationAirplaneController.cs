@@ -42,8 +42,8 @@ public class SimulationAirplaneController : AirplaneController
 		float aileronTilt = VectorUtil.Dot2d (gravity.x, gravity.z, _neutralPositionZ.x, _neutralPositionZ.z) * Airplane.Config.RollMultiplier;
 		float elevatorTilt = VectorUtil.Dot2d (gravity.y, gravity.z, _neutralPositionY.y, _neutralPositionY.z) * Airplane.Config.PitchMultiplier;
 		
-		// convert airplane's angles to radians
-		float bankRad = Mathf.Sin (Airplane.Aircraft.GetBankDegrees () * Mathf.Deg2Rad);
+		// sines of the airplane's angles
+		float bankSine = Mathf.Sin (Airplane.Aircraft.GetBankDegrees () * Mathf.Deg2Rad);
 		
 		float aileronValue = aileronTilt;
 		// Tilt maps straight to the targets. Attitude is never read, and bank only drives the
@@ -51,7 +51,7 @@ public class SimulationAirplaneController : AirplaneController
 		float elevatorValue = elevatorTilt;
 
 		// calculate rudder implicitly
-		_rudderTilt = bankRad * Airplane.Config.RudderFactor;
+		_rudderTilt = bankSine * Airplane.Config.RudderFactor;
 
 		// smooth fly
 		_aileron = Mathf.Lerp (_aileron, aileronValue, Airplane.Config.AileronSmooth);
