@@ -72,9 +72,9 @@ public class FreeFlightMissionButton : MonoBehaviour {
 
 		if (_objectives [0] is PassengersObjective) {
 			var savedObjectives = new System.Collections.Generic.List<PassengersObjectiveSave>();
-			foreach( FreeFlightObjective obj in _objectives ){
+			foreach( FreeFlightObjective objective in _objectives ){
 				var save = new PassengersObjectiveSave();
-				save.CreateP(((PassengersObjective)obj)._from.SpotName,((PassengersObjective)obj)._to.SpotName,((PassengersObjective)obj).ProgressTotal);
+				save.CreateP(((PassengersObjective)objective)._from.SpotName,((PassengersObjective)objective)._to.SpotName,((PassengersObjective)objective).ProgressTotal);
 				savedObjectives.Add(save);
 			}
 			App.SavedObjectives = savedObjectives;
