@@ -42,15 +42,14 @@ public class BuyButton : MonoBehaviour
 	
 	public void Setup(StoreItem storeItem)
 	{
-		var item = storeItem;
-		if (item.IapId != null)
+		if (storeItem.IapId != null)
 		{
 			_iapBG.SetActive(true);
 			_softBG.SetActive(false);
 			_Offer.SetActive(false);
 
 			// When the store returns no product info, the AdUnion plugin supplies the price text.
-			var info = App.Store.ProductInfo(item, 1);
+			var info = App.Store.ProductInfo(storeItem, 1);
 			if (info != null)
 			{
 				_priceIap.text = info.CurrencyCode + " " +info.Price;
@@ -71,18 +70,18 @@ public class BuyButton : MonoBehaviour
 
 			// Offers are matched by the item's UniqueId. The percent is truncated, so a discount
 			// of 0.255 shows 25%.
-			var offer = App.Offers.OffersList.Find(x => x.Item.UniqueId == item.Item.UniqueId);
+			var offer = App.Offers.OffersList.Find(x => x.Item.UniqueId == storeItem.Item.UniqueId);
 			if (offer)
 			{
 				_Offer.SetActive(true);
-				_price.text = string.Format("{0:N0}", item.SoftCurrencyCost);
+				_price.text = string.Format("{0:N0}", storeItem.SoftCurrencyCost);
 				_percentage.text = ((int)(offer.SoftCurrencyDiscount * 100f)).ToString()+"%";
 				_originalPrice.text = string.Format("{0:N0}", offer.OriginalPrice); 
 
 			}
 			else
 			{
-				_price.text = string.Format("{0:N0}", item.SoftCurrencyCost);
+				_price.text = string.Format("{0:N0}", storeItem.SoftCurrencyCost);
 			}
 		}
 	}

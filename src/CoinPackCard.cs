@@ -45,15 +45,12 @@ class CoinPackCard : MonoBehaviour
 
 		// Without product info from the store, the localized placeholder is replaced straight away
 		// by the plugin's price text.
-		var info = App.Store.ProductInfo((SoftCurrencyStoreItem)_coinPacks.StoreItem, 1);
+		var info = App.Store.ProductInfo(_coinPacks.StoreItem, 1);
 		if (info != null)
 		{
 
 			Debug.Log("+++ info != null");
-			_realPrices.text =
-				string.Concat(
-					string.Empty,
-					info.CurrencyCode, " ", info.Price);
+			_realPrices.text = info.CurrencyCode + " " + info.Price;
 		}
 		else
 		{

@@ -50,7 +50,7 @@ public class DiscountCard : MonoBehaviour
 		_textures.mainTexture = texture;
 		_aiplaneName.text = _airplane.Item.Name;
 		// Discount is a fraction: 0.25 shows 25%.
-		_discountLabel.text = string.Concat(string.Empty, Discount * 100, "%");
+		_discountLabel.text = Discount * 100 + "%";
 		
 
 		_owned = App.User.Inventory.Contains(_airplane.Item);
@@ -69,10 +69,7 @@ public class DiscountCard : MonoBehaviour
 		{
 
 
-			_realPrice.text =
-				string.Concat(
-					string.Empty,
-					info.CurrencyCode, " ", info.Price);
+			_realPrice.text = info.CurrencyCode + " " + info.Price;
 
 			var oldInfo = App.Store.ProductInfo(_airplane.Item.StoreItem, 1);
 
@@ -97,8 +94,8 @@ public class DiscountCard : MonoBehaviour
 	{
 		if (_owned)
 		{
-			var popUp = FindObjectOfType(typeof(ScreenController)) as ScreenController;
-			var infoPopup = popUp.GetScreen<InfoPopupScreen>();
+			var screenController = FindObjectOfType(typeof(ScreenController)) as ScreenController;
+			var infoPopup = screenController.GetScreen<InfoPopupScreen>();
 			
 			infoPopup.Show();
 			
@@ -141,8 +138,8 @@ public class DiscountCard : MonoBehaviour
 
 	private void Unregister()
 	{
-		var popUp = FindObjectOfType(typeof(ScreenController)) as ScreenController;
-		var infoPopup = popUp.GetScreen<InfoPopupScreen>();
+		var screenController = FindObjectOfType(typeof(ScreenController)) as ScreenController;
+		var infoPopup = screenController.GetScreen<InfoPopupScreen>();
 		
 		infoPopup.EventButtonPressed -= RealBuy;
 		infoPopup.EventCancelPressed -= Unregister;

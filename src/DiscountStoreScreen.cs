@@ -22,22 +22,22 @@ public class DiscountStoreScreen : UIScreen
 	
 	public bool PlanesAvailable()
 	{
-		int gr = App.ABTestManager.GetGroup(ABTestManager.TestGroup.rouletteDiscount);
+		int testGroup = App.ABTestManager.GetGroup(ABTestManager.TestGroup.rouletteDiscount);
 		
-		if (gr == 0 || gr == 1)
+		if (testGroup == 0 || testGroup == 1)
 		{
-			if (App.User.Inventory.Contains((InventoryItemData)(_planes[0].Item as AirplaneData)) &&
-		    	App.User.Inventory.Contains((InventoryItemData)(_planes[2].Item as AirplaneData)) &&
-		    	App.User.Inventory.Contains((InventoryItemData)(_planes[4].Item as AirplaneData)))
+			if (App.User.Inventory.Contains(_planes[0].Item) &&
+		    	App.User.Inventory.Contains(_planes[2].Item) &&
+		    	App.User.Inventory.Contains(_planes[4].Item))
 			{
 				return false;
 			}
 		}
 		else
 		{
-			if (App.User.Inventory.Contains((InventoryItemData)(_planes[6].Item as AirplaneData)) &&
-		    	App.User.Inventory.Contains((InventoryItemData)(_planes[8].Item as AirplaneData)) &&
-		    	App.User.Inventory.Contains((InventoryItemData)(_planes[10].Item as AirplaneData)))
+			if (App.User.Inventory.Contains(_planes[6].Item) &&
+		    	App.User.Inventory.Contains(_planes[8].Item) &&
+		    	App.User.Inventory.Contains(_planes[10].Item))
 			{
 				return false;
 			}
@@ -79,9 +79,9 @@ public class DiscountStoreScreen : UIScreen
 	
 	public void setDiscount(bool d40)
 	{
-		int gr = App.ABTestManager.GetGroup(ABTestManager.TestGroup.rouletteDiscount);
+		int testGroup = App.ABTestManager.GetGroup(ABTestManager.TestGroup.rouletteDiscount);
 		
-		if (gr == 0 || gr == 1)
+		if (testGroup == 0 || testGroup == 1)
 		{
 			if (d40)
 			{

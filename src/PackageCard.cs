@@ -42,11 +42,11 @@ public class PackageCard : MonoBehaviour
 
         _packName.text = _packagePack.Name;
 
-        Iap.ProductInfo p = App.Store.ProductInfo(_packagePack.StoreItem, 1);
+        Iap.ProductInfo info = App.Store.ProductInfo(_packagePack.StoreItem, 1);
 
-        if (p != null)
+        if (info != null)
         {
-            _realPrices.text = string.Empty + p.CurrencyCode + " " + p.Price;
+            _realPrices.text = info.CurrencyCode + " " + info.Price;
         }
         else
         {

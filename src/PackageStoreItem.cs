@@ -12,8 +12,7 @@ public class PackageStoreItem : StoreItem
 
                 if (item.Item is InventoryCoinsPackData)
                 {
-                    InventoryCoinsPackData iCoinsP = item.Item as InventoryCoinsPackData;
-                    iCoinsP.StoreItem.Apply (1);
+                    item.Item.StoreItem.Apply (1);
                 }
             }
             
