@@ -985,15 +985,15 @@ public partial class LevelController : MonoBehaviour {
         int reward = currentLevel.FixedReward;
 
         if (star1 && !currentLevel.Star1IsCompleted) {
-            reward += currentLevel.ApplyRewardForStar(0);
+            reward += currentLevel.RewardForStar(0);
         }
 
         if (star2 && !currentLevel.Star2IsCompleted) {
-            reward += currentLevel.ApplyRewardForStar(1);
+            reward += currentLevel.RewardForStar(1);
         }
 
         if (star3 && !currentLevel.Star3IsCompleted) {
-            reward += currentLevel.ApplyRewardForStar(2);
+            reward += currentLevel.RewardForStar(2);
         }
 
         App.User.SoftCurrency += currentLevel.FixedReward;

@@ -32,7 +32,7 @@ public class MissionData : LevelData
 	public bool SupportsAmphibiusAirplanes { get { return _supportsAmphibiusAirplanes; } }
 
 	/// The coins for the star at that index.
-	public int ApplyRewardForStar(int star)
+	public int RewardForStar(int star)
 	{
 		return _starRewards[star];
 	}
