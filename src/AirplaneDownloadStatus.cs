@@ -49,7 +49,7 @@ public class AirplaneDownloadStatus : MonoBehaviour
     {
         if (_selectedAirplane == null)
         {
-            _root.gameObject.SetActive(false);
+            _root.SetActive(false);
             return;
         }
 
@@ -58,7 +58,7 @@ public class AirplaneDownloadStatus : MonoBehaviour
             if (OnDownloadFinishEvent != null)
                 OnDownloadFinishEvent();
             
-            _root.gameObject.SetActive(false);
+            _root.SetActive(false);
             _selectedAirplane = null;
             return;
         }
@@ -69,13 +69,13 @@ public class AirplaneDownloadStatus : MonoBehaviour
             _progressBar.value = state.Progress;
             _progressLabel.text = FormatBytes(state.ReadySize, state.TotalSize);
 
-            _progressRoot.gameObject.SetActive(true);
-            _errorRoot.gameObject.SetActive(false);
+            _progressRoot.SetActive(true);
+            _errorRoot.SetActive(false);
         }
         else
         {
-            _progressRoot.gameObject.SetActive(false);
-            _errorRoot.gameObject.SetActive(true);
+            _progressRoot.SetActive(false);
+            _errorRoot.SetActive(true);
             if (state.CurrentStatus == Bundles.AirplaneBundleState.Status.ErrorNoInternetConnection)
             {
                 _errorNoConnectionLabel.gameObject.SetActive(true);
@@ -88,35 +88,35 @@ public class AirplaneDownloadStatus : MonoBehaviour
             }
         }
         
-        _root.gameObject.SetActive(true);
+        _root.SetActive(true);
     }
 
-    private string FormatBytes(long a, long b)
+    private string FormatBytes(long current, long total)
     {
-        if (a < 0 || b < 0)
+        if (current < 0 || total < 0)
         {
             return string.Empty;
         }
 
-        if (b < 512)
+        if (total < 512)
         {
-            return string.Format("{0} / {1} B", a, b);
+            return string.Format("{0} / {1} B", current, total);
         }
 
-        if (b < 1024 * 512)
+        if (total < 1024 * 512)
         {
-            return string.Format("{0:0.00} / {1:0.0} KB", (double)a / 1024, (double)b / 1024);
+            return string.Format("{0:0.00} / {1:0.0} KB", (double)current / 1024, (double)total / 1024);
         }
 
-        a = a / 1024;
-        b = b / 1024;
-        if (b < 1024 * 512)
+        current = current / 1024;
+        total = total / 1024;
+        if (total < 1024 * 512)
         {
-            return string.Format("{0:0.00} / {1:0.0} MB", (double)a / 1024, (double)b / 1024);
+            return string.Format("{0:0.00} / {1:0.0} MB", (double)current / 1024, (double)total / 1024);
         }
 
-        a = a / 1024;
-        b = b / 1024;
-        return string.Format("{0:0.00} / {1:0.00} GB", (double)a / 1024, (double)b / 1024);
+        current = current / 1024;
+        total = total / 1024;
+        return string.Format("{0:0.00} / {1:0.00} GB", (double)current / 1024, (double)total / 1024);
     }
 }

@@ -143,7 +143,7 @@ public class MissionDownloadStatus : MonoBehaviour
 
         if (showProgress)
         {
-            _progressBar.value = totalBytes > 0 ? (float)readyBytes / (float)totalBytes : 1.0f;
+            _progressBar.value = totalBytes > 0 ? (float)readyBytes / totalBytes : 1.0f;
             _progressLabel.text = FormatBytes(readyBytes, totalBytes);
 
             _progressRoot.SetActive(true);

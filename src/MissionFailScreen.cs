@@ -37,8 +37,8 @@ public class MissionFailScreen : UIScreen
 
         if (_retryButton != null)
         {
-            _retryGroup.gameObject.SetActive(retry);
-            _noRetryGroup.gameObject.SetActive(retry == false);
+            _retryGroup.SetActive(retry);
+            _noRetryGroup.SetActive(retry == false);
         }
 
         _causeLabel.text = cause;
@@ -80,11 +80,11 @@ public class MissionFailScreen : UIScreen
 
     void Awake()
     {
-        UIKeyBinding keyb = this.gameObject.AddComponent<UIKeyBinding>();
+        UIKeyBinding keyBinding = this.gameObject.AddComponent<UIKeyBinding>();
 
-        if (keyb != null)
+        if (keyBinding != null)
         {
-            keyb.keyCode = KeyCode.Escape;
+            keyBinding.keyCode = KeyCode.Escape;
         }
     }
 
