@@ -37,7 +37,7 @@ public class AlphaAnimator : MonoBehaviour
 	/// Holds the original alphas, indexed like renderers. It stays null until Start, which keeps
 	/// Update idle through the first OnEnable.
 	/// </summary>
-	float[] alphaBkps;
+	float[] originalAlphas;
 	bool toDestroy;
 
 	private System.Collections.Generic.List<Renderer> renderers = new System.Collections.Generic.List<Renderer>();
@@ -71,9 +71,9 @@ public class AlphaAnimator : MonoBehaviour
 			}
 		}
 
-		alphaBkps = new float[renderers.Count];
+		originalAlphas = new float[renderers.Count];
 		for(int i = 0; i < renderers.Count; ++i)
-			alphaBkps[i] = renderers[i].material.GetColor(shaderColorParamName).a;
+			originalAlphas[i] = renderers[i].material.GetColor(shaderColorParamName).a;
 	}
 
 	void OnEnable()
@@ -111,13 +111,13 @@ public class AlphaAnimator : MonoBehaviour
 				continue;
 			Color c = renderers[i].material.GetColor(shaderColorParamName);
 		
-			renderers[i].material.SetColor(shaderColorParamName, new Color(c.r, c.g, c.b, alphaBkps[i] * alpha));
+			renderers[i].material.SetColor(shaderColorParamName, new Color(c.r, c.g, c.b, originalAlphas[i] * alpha));
 		}
 	}
 	
 	void Update()
 	{
-		if (alphaBkps == null)
+		if (originalAlphas == null)
 			return;
 		float alpha = 1;
 		float factor;

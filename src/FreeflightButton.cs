@@ -21,8 +21,7 @@ public class FreeflightButton : MonoBehaviour
         _starsNeededlabel.text = starsNeeded.ToString();
         _lockedGroup.SetActive(App.User.TotalStars() < starsNeeded);
 		
-		int ballCnt = App.User.TotalLoons;
-	    _ballonCountlabel.text = ballCnt.ToString();
+	    _ballonCountlabel.text = App.User.TotalLoons.ToString();
     }
 
     public void OnClick()

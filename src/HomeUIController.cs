@@ -196,8 +196,8 @@ public class HomeUIController : MonoBehaviour
 
     private void DeclinedCoinsOffer()
     {
-        CoinsPopUp a = _screenController.GetScreen<CoinsPopUp>();
-        a.EventCancelled -= DeclinedCoinsOffer;
+        CoinsPopUp coinsPopUp = _screenController.GetScreen<CoinsPopUp>();
+        coinsPopUp.EventCancelled -= DeclinedCoinsOffer;
 
         Invoke("NoCoinstTip", 0.3f);
     }

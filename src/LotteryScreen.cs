@@ -61,12 +61,12 @@ public class LotteryScreen : UIScreen {
 	}
 
 	void SetUpRoullete(){
-		var _cellSize = _baseCell.GetComponent<UIWidget> ().localSize;
+		var cellSize = _baseCell.GetComponent<UIWidget> ().localSize;
 		var totalRewards = App.User.LotteryRewardsData.Distinct().Count();
 		_middleCellIndex = (int)Mathf.Ceil (totalRewards / 2.0F) - 1;
 		_middleCellIndex = Mathf.Max (0, _middleCellIndex);
 		var childIndex = 0;
-		_cellHeight = _cellSize.y;
+		_cellHeight = cellSize.y;
 		_listEndingY = _panel.transform.localPosition.y - (Mathf.Floor (totalRewards / 2.0F) + 0.5F) * _cellHeight;
 		var shuffledList = App.User.LotteryRewardsData.Distinct().ToList();
 		shuffledList.Shuffle ();
@@ -151,7 +151,7 @@ public class LotteryScreen : UIScreen {
 	void OnDisable(){
 		ClearRoullete ();
 		_topBarController.UnregisterBack(BackPressed);
-		if (Framework.Singleton<App>.IsValid)
+		if (App.IsValid)
 			App.User.EventLotteryTickesChanged -= UpdateLabels;
 	}
 

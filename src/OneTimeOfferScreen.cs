@@ -43,11 +43,11 @@ public class OneTimeOfferScreen : UIScreen
     {
         _topBarController.RegisterBack(BackPressed);
         _topBarController.EventMoreCoinsPressed += MoreCoinsPressed;
-        UITweener tweugi = _spawnPoint.GetComponent<UITweener>();
-        if (tweugi != null)
+        UITweener tweener = _spawnPoint.GetComponent<UITweener>();
+        if (tweener != null)
         {
-            tweugi.ResetToBeginning();
-            tweugi.PlayForward();
+            tweener.ResetToBeginning();
+            tweener.PlayForward();
         }
     }
     private void OnDisable()

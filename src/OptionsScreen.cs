@@ -57,9 +57,9 @@ public class OptionsScreen : UIScreen
 
         UpdateMusicToggle();
 
-        if (Framework.Singleton<App>.IsValid && Framework.AppBase<App>.BuildInfo != null)
+        if (App.IsValid && App.BuildInfo != null)
         {
-            _version.text = string.Format("V{0}({1})", Framework.AppBase<App>.BuildInfo.AppVersion, Framework.AppBase<App>.BuildInfo.BuildNumber);
+            _version.text = string.Format("V{0}({1})", App.BuildInfo.AppVersion, App.BuildInfo.BuildNumber);
         }
 
         _topBar.RegisterBack(BackPressed);

@@ -24,8 +24,8 @@ public abstract class UIScreen : MonoBehaviour
     {
         get 
         {
-            int childs = transform.childCount;
-            for(int k = 0; k < childs; k++)
+            int childCount = transform.childCount;
+            for(int k = 0; k < childCount; k++)
             {
                 UITweener tweener = transform.GetChild(k).GetComponentInChildren<UITweener>();
                 if(tweener != null)
