@@ -145,9 +145,8 @@ public class AirplaneSelectUIController : UIScreen
 		// Find returns null, Remove does nothing and the airplane is still inserted.
 		foreach (var item in _mission.MissionAirplanes)
 		{
-		    var ad = item;
-			list.Remove(list.Find(x => x.UniqueId == ad.UniqueId));
-			list.Insert(0, ad);
+			list.Remove(list.Find(x => x.UniqueId == item.UniqueId));
+			list.Insert(0, item);
 		}
 
 		// A second pass over the same airplanes moves only the IAP ones (or only the non-IAP ones)
@@ -158,11 +157,10 @@ public class AirplaneSelectUIController : UIScreen
 		    {
 		        foreach (AirplaneData item in _mission.MissionAirplanes)
 		        {
-		            AirplaneData ad = item;
-                    if(ad.IsIAP)
+                    if(item.IsIAP)
                     {
-                        list.Remove(list.Find(x => x.UniqueId == ad.UniqueId));
-                        list.Insert(0, ad);
+                        list.Remove(list.Find(x => x.UniqueId == item.UniqueId));
+                        list.Insert(0, item);
                     }
 		        }
 		    }
@@ -170,11 +168,10 @@ public class AirplaneSelectUIController : UIScreen
 		    {
 		        foreach (AirplaneData item in _mission.MissionAirplanes)
 		        {
-		            var ad = item;
-                    if(ad.IsIAP == false)
+                    if(item.IsIAP == false)
                     {
-                        list.Remove(list.Find(x => x.UniqueId == ad.UniqueId));
-                        list.Insert(0, ad);
+                        list.Remove(list.Find(x => x.UniqueId == item.UniqueId));
+                        list.Insert(0, item);
                     }
 		        }
 		    }
@@ -183,11 +180,11 @@ public class AirplaneSelectUIController : UIScreen
 
 		// The equipped airplane, when it is in the list, is moved to the front last, so it comes
 		// before every ordering above.
-		var selectedTemp = list.Find(x => x.UniqueId == App.User.SelectedAirplane.UniqueId);
-		if (selectedTemp)
+		var equipped = list.Find(x => x.UniqueId == App.User.SelectedAirplane.UniqueId);
+		if (equipped)
 		{
-			list.Remove(selectedTemp);
-			list.Insert(0, selectedTemp);
+			list.Remove(equipped);
+			list.Insert(0, equipped);
 		}
 		
 		// listPos starts at 0 and is advanced by each button's width.
@@ -335,10 +332,10 @@ public class AirplaneSelectUIController : UIScreen
 			return true;
 		}
 
-		string t1 = TrimString(bundle1);
-		string t2 = TrimString(bundle2);
+		string trimmed1 = TrimString(bundle1);
+		string trimmed2 = TrimString(bundle2);
 
-		if( t1 == bundle2 || t2 == bundle1 )
+		if( trimmed1 == bundle2 || trimmed2 == bundle1 )
 		{
 			return false;
 		}
@@ -366,7 +363,7 @@ public class AirplaneSelectUIController : UIScreen
 	private void InstantiatePlane(string bundleName)
 	{
 		// Check that the instance was requested by the selected item
-		if (!DoBundleNamesMatch(bundleName, _selected.name.ToString()))
+		if (!DoBundleNamesMatch(bundleName, _selected.name))
 		{
 			Debug.Log("[BundleTest] Bundle names did not match: "+ bundleName + " and " + _selected.name);
 			return;
@@ -487,8 +484,7 @@ public class AirplaneSelectUIController : UIScreen
 			_equippedButton.SetActive(false);
 			_equipButton.SetActive(false);
 			_buyButton.gameObject.SetActive(true);
-			var item = airplane.StoreItem;
-			_buyButton.Setup(item);
+			_buyButton.Setup(airplane.StoreItem);
 			_lotteryPrizeButton.SetActive(false);
 		}
 	}
@@ -672,15 +668,15 @@ public class AirplaneSelectUIController : UIScreen
 			var newItem = InstantiateListItem( ref pos, _listItem, _listAnchor.transform );
 
 			// Set up button image for each item
-			var image = newItem.GetComponent<AirplaneButton>();
+			var button = newItem.GetComponent<AirplaneButton>();
 
 			if(item == _recommended)
-				image.Setup( item, true );
+				button.Setup( item, true );
 			else
-				image.Setup( item, false );
+				button.Setup( item, false );
 	
-			image.EventAirplaneSelected += OnAirplaneSelected;
-			image.EventPress = OnPress;
+			button.EventAirplaneSelected += OnAirplaneSelected;
+			button.EventPress = OnPress;
 		}
 	}
 	
@@ -689,25 +685,25 @@ public class AirplaneSelectUIController : UIScreen
 		// Places a copy of the template under parent at x = pos and advances pos by the width of
 		// its 2D collider bounds. With widths of 2, items land at 0, 2 and 4 and pos ends at 6.
 		// Translate moves in the item's own space.
-		var temp = Instantiate( item ) as GameObject;
-		temp.SetActive(true);
-		temp.transform.parent = parent;
-		temp.transform.localPosition = Vector3.zero;
-		temp.transform.localScale = Vector3.one;
+		var newItem = Instantiate( item ) as GameObject;
+		newItem.SetActive(true);
+		newItem.transform.parent = parent;
+		newItem.transform.localPosition = Vector3.zero;
+		newItem.transform.localScale = Vector3.one;
 
 		float width;
 		
-		var bounds = temp.collider2D.bounds;
+		var bounds = newItem.collider2D.bounds;
 		
 		var size = bounds.size;
 		
-		width = size.x * temp.transform.localScale.x;
+		width = size.x * newItem.transform.localScale.x;
 
-		temp.transform.Translate( new Vector3( pos, 0, 0 ) );
+		newItem.transform.Translate( new Vector3( pos, 0, 0 ) );
 
 		pos += width;
 
-		return temp;
+		return newItem;
 	}
 	
 	private void RefreshItems()

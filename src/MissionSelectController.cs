@@ -81,24 +81,24 @@ public class MissionSelectController : UIScreen
 
     private bool ScrollToRegion(RegionData region, bool instant = false)
     {
-        Transform reg;
+        Transform regionItem;
 
-        if (_regions.TryGetValue(region, out reg))
+        if (_regions.TryGetValue(region, out regionItem))
         {
             if (!instant)
             {
-                _listAnchor.GetComponent<UICenterOnChild>().CenterOn(reg);
+                _listAnchor.GetComponent<UICenterOnChild>().CenterOn(regionItem);
             }
             else
             {
-                Vector3 offset = reg.localPosition;
-                offset.x = -offset.x * reg.localScale.x; // magia
+                Vector3 offset = regionItem.localPosition;
+                offset.x = -offset.x * regionItem.localScale.x; // magia
                 offset.y = 0;
                 offset.z = 0;
 
                 _listAnchor.MoveRelative(offset);
 
-                _listAnchor.GetComponent<UICenterOnChild>().CenterOn(reg);
+                _listAnchor.GetComponent<UICenterOnChild>().CenterOn(regionItem);
             }
 
             return true;
@@ -113,7 +113,7 @@ public class MissionSelectController : UIScreen
     {
         RegionData  region = App.User.Regions.Top;
 
-        bool unlocked = PlayerPrefs.GetInt("regionUnlocked" + region.Number, 0) == 0;
+        bool newlyUnlocked = PlayerPrefs.GetInt("regionUnlocked" + region.Number, 0) == 0;
 
         // Special case for Pilot school
         if (App.User.Regions.Top.Number == 0)
@@ -136,12 +136,12 @@ public class MissionSelectController : UIScreen
         if (App.User.Regions.Top.Number == 1 && !TipSystemManager.IsTipDone("LandMission"))
         {
             ScrollActive(false);
-            TipSystemManager.ShowTip("LandMission", unlocked ? 2.5f : 0.2f);
+            TipSystemManager.ShowTip("LandMission", newlyUnlocked ? 2.5f : 0.2f);
         }
 
         if (region.Number > 0 && region.IsUnlocked)
         {
-            if (unlocked)
+            if (newlyUnlocked)
             {
                 PlayerPrefs.SetInt("regionUnlocked" + region.Number, 1);
 
@@ -329,24 +329,24 @@ public class MissionSelectController : UIScreen
         }
     }
 
-    private void BuildHorizontalList(User.RegionList items, ref float pos)
+    private void BuildHorizontalList(User.RegionList regions, ref float pos)
     {
-        foreach (RegionData query in items)
+        foreach (RegionData region in regions)
         {
-            if (query.Hidden)
+            if (region.Hidden)
             {
                 continue;
             }
 
             GameObject newButton = InstantiateListItem(ref pos, _listItem, _listAnchor.transform);
-            MissionButtonsListItem script = newButton.GetComponent<MissionButtonsListItem>();
+            MissionButtonsListItem listItem = newButton.GetComponent<MissionButtonsListItem>();
 
-            script.Setup(query);
-            script.EventFreeFlightSelected += OnFreeflightSelected;
-            _regions.Add(query, newButton.transform);
+            listItem.Setup(region);
+            listItem.EventFreeFlightSelected += OnFreeflightSelected;
+            _regions.Add(region, newButton.transform);
 
             // Add tips
-            if (query.Number == 0)
+            if (region.Number == 0)
             {
                 GameObject tip = ((ObjectEnablerTip)TipSystemManager.GetTip("StartMission")).TipObject;
                 tip.transform.parent = newButton.transform;
@@ -356,7 +356,7 @@ public class MissionSelectController : UIScreen
                 tip2.transform.parent = newButton.transform;
                 tip2.transform.localPosition = new Vector3(269, -230, 0);
             }
-            else if (query.Number == 1)
+            else if (region.Number == 1)
             {
                 GameObject tip = ((ObjectEnablerTip)TipSystemManager.GetTip("LandMission")).TipObject;
                 tip.transform.parent = newButton.transform;
@@ -457,11 +457,11 @@ public class MissionSelectController : UIScreen
 
         if (App.User.Regions.Top.Number > 0)
         {
-            int count_old = PlayerPrefs.GetInt("RouletteCount", 0);
+            int levelsPlayed = PlayerPrefs.GetInt("RouletteCount", 0);
 
-            int count_new = App.RouletteManager.RouletteCount;
+            int levelsNeeded = App.RouletteManager.RouletteCount;
 
-            if (count_old > count_new)
+            if (levelsPlayed > levelsNeeded)
             {
                 PlayerPrefs.SetInt("RouletteCount", 0);
                 Invoke("ShowRouletteScreen", 0.0f);
@@ -476,11 +476,11 @@ public class MissionSelectController : UIScreen
     {
         if (App.User.Regions.Top.Number > 0)
         {
-            int count_old = PlayerPrefs.GetInt("OneTimeOfferCount", 0);
+            int levelsPlayed = PlayerPrefs.GetInt("OneTimeOfferCount", 0);
 
-            int count_new = App.OneTimeOfferManager.OneTimeOfferCount;
+            int levelsNeeded = App.OneTimeOfferManager.OneTimeOfferCount;
 
-            if (count_old > count_new)
+            if (levelsPlayed > levelsNeeded)
             {
                 if (GetComponentInParent<ScreenController>().GetScreen<OneTimeOfferScreen>().FindOffer())
                 {
