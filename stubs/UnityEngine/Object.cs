@@ -68,8 +68,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object copy = Clone(original, null, position, rotation);
-			return copy;
+			return Clone(original, null, position, rotation);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

@@ -266,9 +266,9 @@ namespace UnityEngine
 					Vector3 want = rubbed[i] - t * (speed / EffectiveInverseMass(r, t, rot, inertia));
 					float limit = friction * pushed[i];
 					if (want.magnitude > limit) want = want.normalized * limit;
-					Vector3 dt = want - rubbed[i];
+					Vector3 frictionDelta = want - rubbed[i];
 					rubbed[i] = want;
-					ApplyImpulse(dt, r, rot, inertia);
+					ApplyImpulse(frictionDelta, r, rot, inertia);
 				}
 			_angularVelocity = ClampSpin(_angularVelocity);
 		}
