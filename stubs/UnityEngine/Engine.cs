@@ -364,14 +364,14 @@ namespace UnityEngine
 			}
 		}
 
-		static MethodInfo Find(Type type, string name, int parameters)
+		static MethodInfo Find(Type type, string name, int parameterCount)
 		{
 			MethodInfo found;
-			if (_methods.TryGetValue((type, name + "/" + parameters), out found)) return found;
+			if (_methods.TryGetValue((type, name + "/" + parameterCount), out found)) return found;
 			for (Type t = type; t != null && found == null; t = t.BaseType)
 				found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters && !m.IsGenericMethod);
-			_methods[(type, name + "/" + parameters)] = found;
+					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameterCount && !m.IsGenericMethod);
+			_methods[(type, name + "/" + parameterCount)] = found;
 			return found;
 		}
 	}
