@@ -144,8 +144,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			string leaf = name.TrimStart('/');
-			string[] path = leaf.Split('/');
+			string[] path = name.TrimStart('/').Split('/');
 			foreach (GameObject g in Engine.LiveObjects())
 				if (g.name == path[path.Length - 1] && g.activeInHierarchy && PathMatches(g, path)) return g;
 			return null;
