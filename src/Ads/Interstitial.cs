@@ -16,7 +16,7 @@ namespace Ads
 		}
 
 		public int Priority { get { return GetConfig().Priority; } }
-		public bool Enabled	{ get { return base.enabled && GetConfig().Enabled; } }
+		public bool Enabled	{ get { return enabled && GetConfig().Enabled; } }
 
 		protected abstract Config GetConfig();
 		public abstract void Cache(string location);

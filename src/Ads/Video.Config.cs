@@ -18,6 +18,6 @@ namespace Ads
 		}
 		
 		public int Priority { get { return GetConfig().Priority; } }
-		public bool Enabled { get { return base.enabled && GetConfig().Enabled; } }
+		public bool Enabled { get { return enabled && GetConfig().Enabled; } }
 	}
 }
