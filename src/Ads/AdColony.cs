@@ -78,8 +78,7 @@ namespace Ads
 		override
 		public bool IsIncentivizedReady()
 		{
-			bool ready = global::AdColony.IsV4VCAvailable(ZoneId);
-			return ready;
+			return global::AdColony.IsV4VCAvailable(ZoneId);
 		}
 		
 		

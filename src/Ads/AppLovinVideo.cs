@@ -119,9 +119,7 @@ namespace Ads
 			if (!GetConfig().Enabled)
 				return false;
 
-			bool videoReady = _hasVideoLoaded;
-
-			return videoReady;
+			return _hasVideoLoaded;
 		}
 	}
 }

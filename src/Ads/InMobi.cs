@@ -46,8 +46,7 @@ namespace Ads
 		{
 			// Falls back to the shared default instance when remote config has no InMobi entry, so
 			// callers never get null.
-			var config = App.RemoteConfig.Get<ConfigInMobi>("InMobi") ?? ConfigInMobi.DefaultInMobi;
-			return config;
+			return App.RemoteConfig.Get<ConfigInMobi>("InMobi") ?? ConfigInMobi.DefaultInMobi;
 		}
 
 		protected override Config GetConfig()
