@@ -56,8 +56,7 @@ public class Notifications : MonoBehaviour
 		Analytics.RemoteNotificationsAccepted();
 		Debug.Log( "OnRegistrationSucceeded: " + registrationId );
 		
-		var token = registrationId;
-		if (string.IsNullOrEmpty(token))
+		if (string.IsNullOrEmpty(registrationId))
 		{
 			GoogleCloudMessaging.register(_gcmSenderID);
 			return;
@@ -72,7 +71,7 @@ public class Notifications : MonoBehaviour
 		if (string.IsNullOrEmpty(country) || string.IsNullOrEmpty(lang))
 			return;
 		
-		StartCoroutine(SendDeviceToken( token, lang, country, string.Empty));
+		StartCoroutine(SendDeviceToken( registrationId, lang, country, string.Empty));
 	}
 
 	public void OnRegistrationFailed (string error)
