@@ -42,7 +42,7 @@ public class Churn : MonoBehaviour
     // the maximum campaigns to have a request in background
     private static readonly uint MAX_CAMPAIGNS_REQUEST = 5;
 
-    private static readonly string ConfigFileName = @"http://203.0.113.10:5000/request_segment?fiu={0}";
+    private static readonly string ConfigUrlFormat = @"http://203.0.113.10:5000/request_segment?fiu={0}";
 
 
 
@@ -65,7 +65,7 @@ public class Churn : MonoBehaviour
 
     private void Update()
     {
-        if (!_downloading && Time.realtimeSinceStartup - _downloadTime > 3600)
+        if (!_downloading && Time.realtimeSinceStartup - _downloadTime > Notifications.Hour2seg)
         {
             Download();
         }
@@ -97,22 +97,18 @@ public class Churn : MonoBehaviour
     private string Region
     {
         get {
-            var ret = "BR";
             AndroidJavaClass locale = new AndroidJavaClass("java.util.Locale");
             AndroidJavaObject defaultLocale = locale.CallStatic<AndroidJavaObject>("getDefault");
             string countryCode = defaultLocale.Call<string>("getCountry");
-            ret = countryCode;
-            Debug.Log("region: " + ret);
-            return ret;
+            Debug.Log("region: " + countryCode);
+            return countryCode;
         }
     }
 
     public bool IsTablet
     {
         get {
-            var result = false;
-            result = GetScreenSizeInches() > 6;
-            return result;
+            return GetScreenSizeInches() > 6;
         }
     }
 
@@ -131,7 +127,7 @@ public class Churn : MonoBehaviour
         get {
             if (BundleId == null || Region == null)
                 return null;
-            return string.Format(ConfigFileName, App.UserId);
+            return string.Format(ConfigUrlFormat, App.UserId);
         }
     }
 
@@ -201,15 +197,15 @@ public class Churn : MonoBehaviour
         if (_churnsList == null)
             return;
         
-        int cont = 0;
+        int count = 0;
 
-        foreach (var churConf in _churnsList)
+        foreach (var userInfo in _churnsList)
         {
-            if (cont++ >= MAX_CAMPAIGNS_REQUEST)
+            if (count++ >= MAX_CAMPAIGNS_REQUEST)
             {
                 break;
             }
-            Debug.Log("usuario está no segmento: " + churConf.segment);
+            Debug.Log("usuario está no segmento: " + userInfo.segment);
         }
     }
 
@@ -235,7 +231,7 @@ public class Churn : MonoBehaviour
         if (string.IsNullOrEmpty(_data))
             return default(T);
 
-        var savedStategy = SimpleJson.currentJsonSerializerStrategy;
+        var savedStrategy = SimpleJson.currentJsonSerializerStrategy;
         SimpleJson.currentJsonSerializerStrategy = EnumSupportedStrategy.Instance;
         try
         {
@@ -252,7 +248,7 @@ public class Churn : MonoBehaviour
         }
         finally
         {
-            SimpleJson.currentJsonSerializerStrategy = savedStategy;
+            SimpleJson.currentJsonSerializerStrategy = savedStrategy;
         }
     }
 
@@ -287,10 +283,10 @@ public class Churn : MonoBehaviour
                 }
                 if (ReflectionUtils.isNullableType(type))
                 {
-                    var tt = Nullable.GetUnderlyingType(type);
-                    if (tt.IsEnum)
+                    var underlyingType = Nullable.GetUnderlyingType(type);
+                    if (underlyingType.IsEnum)
                     {
-                        return Enum.Parse(tt, s);
+                        return Enum.Parse(underlyingType, s);
                     }
                 }
             }

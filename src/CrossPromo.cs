@@ -42,7 +42,7 @@ public class CrossPromo : MonoBehaviour
             if (id == null || image == null)
                 return null;
 
-            return string.Format(ImageFileName, id, deviceType, image);
+            return string.Format(ImageUrlFormat, id, deviceType, image);
         }
 
         public void MarkAsShown()
@@ -90,8 +90,8 @@ public class CrossPromo : MonoBehaviour
     private static readonly uint MAX_CAMPAIGNS_REQUEST = 5;
 
     // the download url for each device type
-    private static readonly string ConfigFileName = @"http://crosspromo.analytics.example/config?device={0}&locale={1}&bundleid={2}";
-    private static readonly string ImageFileName  = @"http://s3.promo-assets.example/mkt/{0}/{1}/{2}";
+    private static readonly string ConfigUrlFormat = @"http://crosspromo.analytics.example/config?device={0}&locale={1}&bundleid={2}";
+    private static readonly string ImageUrlFormat  = @"http://s3.promo-assets.example/mkt/{0}/{1}/{2}";
     
     private void Awake()
     {
@@ -113,7 +113,7 @@ public class CrossPromo : MonoBehaviour
 
     private void Update()
     {
-        if (!_downloading && Time.realtimeSinceStartup - _downloadTime > 3600)
+        if (!_downloading && Time.realtimeSinceStartup - _downloadTime > Notifications.Hour2seg)
         {
             Download();
         }
@@ -145,22 +145,18 @@ public class CrossPromo : MonoBehaviour
     private string Region
     {
         get {
-            var ret = "BR";
             AndroidJavaClass locale = new AndroidJavaClass("java.util.Locale");
             AndroidJavaObject defaultLocale = locale.CallStatic<AndroidJavaObject>("getDefault");
             string countryCode = defaultLocale.Call<string>("getCountry");
-            ret = countryCode;
-            Debug.Log("region: " + ret);
-            return ret;
+            Debug.Log("region: " + countryCode);
+            return countryCode;
         }
     }
 
     public bool IsTablet
     {
         get {
-            var result = false;
-            result = GetScreenSizeInches() > 6;
-            return result;
+            return GetScreenSizeInches() > 6;
         }
     }
 
@@ -179,7 +175,7 @@ public class CrossPromo : MonoBehaviour
         get {
             if (BundleId == null || Region == null)
                 return null;
-            return string.Format(ConfigFileName, DeviceType, Region, BundleId);
+            return string.Format(ConfigUrlFormat, DeviceType, Region, BundleId);
         }
     }
 
@@ -240,24 +236,24 @@ public class CrossPromo : MonoBehaviour
         if (_campaignsList == null)
             return;
         
-        int cont = 0;
+        int requested = 0;
 
         foreach (var campaign in this._campaignsList)
         {
             //just request a few ones in background
-            if (cont++ >= MAX_CAMPAIGNS_REQUEST)
+            if (requested++ >= MAX_CAMPAIGNS_REQUEST)
             {
                 break;
             }
 
             if (!campaign.isReady)
             {
-                DownloadtImage(campaign);
+                DownloadImageIfMissing(campaign);
             }
         }
     }
 
-    private void DownloadtImage(Campaign campaign)
+    private void DownloadImageIfMissing(Campaign campaign)
     {
         if (!File.Exists(campaign.ImageCachePath))
         {
@@ -329,7 +325,7 @@ public class CrossPromo : MonoBehaviour
         if (string.IsNullOrEmpty(_data))
             return default(T);
 
-        var savedStategy = SimpleJson.currentJsonSerializerStrategy;
+        var savedStrategy = SimpleJson.currentJsonSerializerStrategy;
         SimpleJson.currentJsonSerializerStrategy = EnumSupportedStrategy.Instance;
         try
         {
@@ -346,7 +342,7 @@ public class CrossPromo : MonoBehaviour
         }
         finally
         {
-            SimpleJson.currentJsonSerializerStrategy = savedStategy;
+            SimpleJson.currentJsonSerializerStrategy = savedStrategy;
         }
     }
 
@@ -381,10 +377,10 @@ public class CrossPromo : MonoBehaviour
                 }
                 if (ReflectionUtils.isNullableType(type))
                 {
-                    var tt = Nullable.GetUnderlyingType(type);
-                    if (tt.IsEnum)
+                    var underlyingType = Nullable.GetUnderlyingType(type);
+                    if (underlyingType.IsEnum)
                     {
-                        return Enum.Parse(tt, s);
+                        return Enum.Parse(underlyingType, s);
                     }
                 }
             }
