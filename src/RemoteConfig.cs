@@ -23,19 +23,19 @@ public class RemoteConfig : MonoBehaviour
 
         public override object deserializeObject(object value, Type type)
         {
-            string str_val = value as string;
-            if(str_val != null)
+            string stringValue = value as string;
+            if(stringValue != null)
             {
                 if(type.IsEnum)
                 {
-                    return Enum.Parse(type, str_val);
+                    return Enum.Parse(type, stringValue);
                 }
                 else if(Prime31.Reflection.ReflectionUtils.isNullableType(type))
                 {
-                    Type valType = Nullable.GetUnderlyingType(type);
-                    if(valType.IsEnum)
+                    Type underlyingType = Nullable.GetUnderlyingType(type);
+                    if(underlyingType.IsEnum)
                     {
-                        return Enum.Parse(valType, str_val);
+                        return Enum.Parse(underlyingType, stringValue);
                     }
                 }
             }
@@ -176,7 +176,7 @@ public class RemoteConfig : MonoBehaviour
         if (string.IsNullOrEmpty(_data))
             return default(T);
 
-        var oldStrat = SimpleJson.currentJsonSerializerStrategy;
+        var savedStrategy = SimpleJson.currentJsonSerializerStrategy;
 
         SimpleJson.currentJsonSerializerStrategy = EnumSupportedStrategy.Instance;
         try
@@ -192,7 +192,7 @@ public class RemoteConfig : MonoBehaviour
         }
         finally
         {
-            SimpleJson.currentJsonSerializerStrategy = oldStrat;
+            SimpleJson.currentJsonSerializerStrategy = savedStrategy;
         }
     }
 }
