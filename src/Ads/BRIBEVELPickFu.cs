@@ -176,8 +176,8 @@ namespace Ads
 			GameObject prefabWidgetBRIBEVELPickFu = Resources.Load("WidgetBRIBEVELPickFu") as GameObject;
 			// The prefab comes from Resources, not the serialized field, and becomes a child of
 			// the NGUI root.
-			GameObject WidgetBRIBEVELPickFuTest = NGUITools.AddChild(uiRoot.gameObject, prefabWidgetBRIBEVELPickFu);
-			WidgetBRIBEVELPickFu widget = WidgetBRIBEVELPickFuTest.GetComponent<WidgetBRIBEVELPickFu>();
+			GameObject widgetObject = NGUITools.AddChild(uiRoot.gameObject, prefabWidgetBRIBEVELPickFu);
+			WidgetBRIBEVELPickFu widget = widgetObject.GetComponent<WidgetBRIBEVELPickFu>();
 			widget.Show(_chosenSurvey, completed);
 			
 			// Save the number of times we have shown a BRIBEVEL Pick FU already.
@@ -287,9 +287,9 @@ namespace Ads
 			string alreadySurveyedPref = PlayerPrefs.GetString(_keyBRIBEVELPickFuSurveysAlreadyShown);
 			string[] surveysAlreadyDisplayed = alreadySurveyedPref.Split(new char[] { ',' });
 			
-			foreach(string testString in surveysAlreadyDisplayed)
+			foreach(string shownId in surveysAlreadyDisplayed)
 			{
-				if (survey.id == testString)
+				if (survey.id == shownId)
 				{
 					return true;
 				}
@@ -446,7 +446,7 @@ namespace Ads
 				{				
 					if (_chosenSurvey.HasRemoteOption())
 					{
-						// Need to download imagens first.
+						// Need to download images first.
 						StartCoroutine(LoadSurveyAssets());
 					}
 					else
