@@ -67,7 +67,7 @@ public class VideoPlayer : MonoBehaviour
 
     public bool canShow()
     {
-        bool isMissionHasBeenCompleted = false;
+        bool isTimeToShowVideo = false;
 
         if (App.Ads.IsVideoEnabled && isAvailable())
         {
@@ -75,7 +75,7 @@ public class VideoPlayer : MonoBehaviour
             // Se eh a hora de mostrar um video
             if (_videoCounter <= 0)
             {
-                isMissionHasBeenCompleted = true;
+                isTimeToShowVideo = true;
             }
             // Estou esperando mostrar um video...
             else
@@ -90,7 +90,7 @@ public class VideoPlayer : MonoBehaviour
             }
         }
 
-        return isMissionHasBeenCompleted;
+        return isTimeToShowVideo;
     }
 
     public void Show()
