@@ -66,7 +66,7 @@ namespace Ads
 			global::AppLovin.PreloadInterstitial();
 			Debug.Log("AppLovin cache called");
 
-			AdsAnalytics.TrackInterstitialAdEvent(AdsAnalytics.AdEventIntEnum.AdEventIntRequest, location.ToString(), AdsAnalytics.kIntersticialProviderAppLovin);
+			AdsAnalytics.TrackInterstitialAdEvent(AdsAnalytics.AdEventIntEnum.AdEventIntRequest, location, AdsAnalytics.kIntersticialProviderAppLovin);
 		}
 
 		private void OnEvent(AppLovinCallbackReceiver.AppLovinEventId ev)
