@@ -196,28 +196,28 @@ public class Analytics : AnalyticsBase<Analytics> {
 	public static void StartLevel(LevelData level) {
 		int nLevel = level.Number;
 		int nRegion = level.Region.Number;
-		string region = nRegion + "_" + nLevel;
+		string levelCode = nRegion + "_" + nLevel;
 
 		Dictionary<string, object> p = Instance.BaseDictionary;
 		p.Add("Airplane", App.User.SelectedAirplane.Name);
 		p.Add("LevelDesc", LevelDesc(level as MissionData));
-		Instance.Logger.LogEvent("StartLevel_" + region, p, false);
-		Instance.LogSingleTimeEvent("StartLevel_" + region, "OneTime_StartLevel_" + region, p);
+		Instance.Logger.LogEvent("StartLevel_" + levelCode, p, false);
+		Instance.LogSingleTimeEvent("StartLevel_" + levelCode, "OneTime_StartLevel_" + levelCode, p);
 		Instance.LogSingleTimeEvent("PlayedNewRegion_" + nRegion, "OneTime_PlayedNewRegion_" + nRegion, p);
 	}
 
 	public static void WinLevel(LevelData level, int starCount, int retryCount) {
 		int nLevel = level.Number;
 		int nRegion = level.Region.Number;
-		string region = nRegion + "_" + nLevel;
+		string levelCode = nRegion + "_" + nLevel;
 
 		Dictionary<string, object> p = Instance.BaseDictionary;
 		p.Add("Airplane", App.User.SelectedAirplane.Name);
 		p.Add("LevelDesc", LevelDesc(level as MissionData));
 		p.Add("Stars", starCount);
 		p.Add("retryCount", retryCount);
-		Instance.Logger.LogEvent("WonLevel_" + region, p, false);
-		Instance.LogSingleTimeEvent("WonLevel_" + region, "OneTime_WonLevel_" + region, p);
+		Instance.Logger.LogEvent("WonLevel_" + levelCode, p, false);
+		Instance.LogSingleTimeEvent("WonLevel_" + levelCode, "OneTime_WonLevel_" + levelCode, p);
 	}
 
 	public static void ObjectiveCompleted(LevelData level, int objective) {
@@ -236,22 +236,22 @@ public class Analytics : AnalyticsBase<Analytics> {
 
 		int nLevel = level.Number;
 		int nRegion = level.Region.Number;
-		string region = nRegion + "_" + nLevel + "_" + nCheckpoint;
+		string checkpointCode = nRegion + "_" + nLevel + "_" + nCheckpoint;
 
 		Dictionary<string, object> p = Instance.BaseDictionary;
 		p.Add("LevelDesc", LevelDesc(level as MissionData));
-		Instance.Logger.LogEvent("RetryCheckpointLevel_" + region, p, false);
+		Instance.Logger.LogEvent("RetryCheckpointLevel_" + checkpointCode, p, false);
 	}
 
 	public static void FailLevel(LevelData level) {
 		int nLevel = level.Number;
 		int nRegion = level.Region.Number;
-		string region = nRegion + "_" + nLevel;
+		string levelCode = nRegion + "_" + nLevel;
 
 		Dictionary<string, object> p = Instance.BaseDictionary;
 		p.Add("LevelDesc", LevelDesc(level as MissionData));
-		Instance.Logger.LogEvent("LoseLevel_" + region, p, false);
-		Instance.LogSingleTimeEvent("LoseLevel_" + region, "OneTime_LoseLevel_" + region, p);
+		Instance.Logger.LogEvent("LoseLevel_" + levelCode, p, false);
+		Instance.LogSingleTimeEvent("LoseLevel_" + levelCode, "OneTime_LoseLevel_" + levelCode, p);
 	}
 
 	public static void LogRemoteConfigUpdated(string hash) {	
