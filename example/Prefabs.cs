@@ -57,7 +57,7 @@ public static partial class Scenes
 		GameObject camera = Object("Camera", go);
 		camera.transform.localPosition = new Vector3(0, 3, -15);
 		camera.AddComponent<Camera>().enabled = false;
-		camera.AddComponent<OrbitCamera>().enabled = false;
+		camera.AddComponent<OrbitCamera1>().enabled = false;
 
 		GameObject anchor = Object("DropAnchor", go);
 		anchor.transform.localPosition = new Vector3(0, -1.5f, 0);

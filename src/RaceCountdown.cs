@@ -8,10 +8,10 @@ public class RaceCountdown : MonoBehaviour
     private UILabel _label;
     
     [SerializeField]
-    private Framework.AudioClipInfo _startBeep;
+    private Framework.AudioClipInfo beep1;
     
     [SerializeField]
-    private Framework.AudioClipInfo _countBeep;
+    private Framework.AudioClipInfo beep2;
     
     private uint _from;
     private uint _to;
@@ -104,11 +104,11 @@ public class RaceCountdown : MonoBehaviour
     {
         if (_end)
         {
-            Framework.AudioSourceExtensions.PlayOneShot(audio, _startBeep);
+            Framework.AudioSourceExtensions.PlayOneShot(audio, beep1);
         }
         else
         {
-            Framework.AudioSourceExtensions.PlayOneShot(audio, _countBeep);
+            Framework.AudioSourceExtensions.PlayOneShot(audio, beep2);
         }
     }
 }

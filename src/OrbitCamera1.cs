@@ -8,7 +8,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(Camera))]
-public class OrbitCamera : AircraftCamera
+public class OrbitCamera1 : AircraftCamera
 {
 	[SerializeField]
 	float 			_restoreCameraTime = 2.0f;
